@@ -193,13 +193,13 @@ public class GameManager : MonoBehaviour
         }
         if (null != myRoarCar)
         {
-            PlayerData.TotalDistance = PlayerData.TotalDistance + (int)myRoarCar.Distance();
+            GameSettings.TotalDistance = GameSettings.TotalDistance + (int)myRoarCar.Distance();
             // Only the highest distance tier reached is unlocked each time.
-            if (PlayerData.TotalDistance >= 50000)
+            if (GameSettings.TotalDistance >= 50000)
             {
                 Achievements.UnlockDistance50k();
             }
-            else if (PlayerData.TotalDistance >= 10000)
+            else if (GameSettings.TotalDistance >= 10000)
             {
                 Achievements.UnlockDistance10k();
             }
@@ -208,13 +208,13 @@ public class GameManager : MonoBehaviour
             if (Mode != RaceMode.Multiplayer)
             {
                 CalculateCoins();
-                PlayerData.Coins = PlayerData.Coins + Coins;
+                GameSettings.Coins = GameSettings.Coins + Coins;
             }
             if (Score > 0)
             {
                 Achievements.ReportScore((long)Score);
             }
-            PlayerData.Save();
+            GameSettings.Save();
         }
         if (Mode == RaceMode.Multiplayer)
         {
@@ -310,17 +310,17 @@ public class GameManager : MonoBehaviour
         // coins. A draw pays score coins only. An opponent who left gets 0.
         if (Result == RaceResult.Win)
         {
-            PlayerData.Wins = PlayerData.Wins + 1;
+            GameSettings.Wins = GameSettings.Wins + 1;
             // Only the highest reached wins tier unlocks on each call.
-            if (PlayerData.Wins >= 25)
+            if (GameSettings.Wins >= 25)
             {
                 Achievements.UnlockWins25();
             }
-            else if (PlayerData.Wins >= 5)
+            else if (GameSettings.Wins >= 5)
             {
                 Achievements.UnlockWins5();
             }
-            else if (PlayerData.Wins >= 1)
+            else if (GameSettings.Wins >= 1)
             {
                 Achievements.UnlockFirstWin();
             }
@@ -348,8 +348,8 @@ public class GameManager : MonoBehaviour
             OpponentCoins = OpponentScoreCoins;
             Coins = ScoreCoins;
         }
-        PlayerData.Coins = PlayerData.Coins + Coins;
-        PlayerData.Save();
+        GameSettings.Coins = GameSettings.Coins + Coins;
+        GameSettings.Save();
     }
 
     void Awake()
@@ -363,7 +363,7 @@ public class GameManager : MonoBehaviour
         _trafficCars = new List<CarAI>();
         ResumeGame();
         Application.targetFrameRate = 60;
-        AudioListener.volume = PlayerData.Volume;
+        AudioListener.volume = GameSettings.SoundVolume;
         carRagdollObj.SetActive(false);
         IsCrashing = false;
         ReachedFinish = false;
@@ -535,7 +535,7 @@ public class GameManager : MonoBehaviour
 
     private void GenerateMultiplayerTraffic()
     {
-        TrafficData trafficData = TrafficData.Create();
+        BlackMarblePacket trafficData = BlackMarblePacket.Create();
         float num = myRoarCar.transform.position.z + 70f;
         float num2 = 30f;
         int index = 0;
@@ -575,7 +575,7 @@ public class GameManager : MonoBehaviour
             element.model = (byte)index2;
             element.lane = (byte)index;
             element.z = num;
-            trafficData.cars[b] = element;
+            trafficData.Marbles[b] = element;
         }
         Multiplayer.SendTraffic(trafficData);
     }
@@ -584,10 +584,10 @@ public class GameManager : MonoBehaviour
     {
         // Runs only after WaitForOpponent has seen ReceivedTraffic().HasValue, so Value is present
         // here.
-        TrafficData value = Multiplayer.ReceivedTraffic().Value;
+        BlackMarblePacket value = Multiplayer.ReceivedTraffic().Value;
         for (byte b = 0; b < 40; b = (byte)(b + 1))
         {
-            TrafficCarData element = value.cars[b];
+            TrafficCarData element = value.Marbles[b];
             int index = element.model;
             int index2 = element.lane;
             // The lane byte indexes the local roadPositions. Both peers must therefore share the
@@ -657,11 +657,11 @@ public class GameManager : MonoBehaviour
         {
             // Removing listeners with new delegate instances assumes the room matches handlers by
             // target and method.
-            Multiplayer.Room().RemoveListener(new RoomEventHandler(OnOpponentReady));
-            Multiplayer.Room().RemoveListener(new ConnectionHandler(OnConnectionChanged));
-            Multiplayer.Room().RemoveListener(new MessageHandler(OnMessage));
-            Multiplayer.Room().RemoveDataListener(new MessageHandler(OnData));
-            Multiplayer.Room().RemoveListener(new PlayerLeftHandler(OnOpponentLeft));
+            Multiplayer.Room().LeftRoom -= new RoomEventHandler(OnOpponentReady);
+            Multiplayer.Room().RoomConnected -= new ConnectionHandler(OnConnectionChanged);
+            Multiplayer.Room().PeersConnected -= new MessageHandler(OnMessage);
+            Multiplayer.Room().PeersDisconnected -= new MessageHandler(OnData);
+            Multiplayer.Room().PlayerLeft -= new PlayerLeftHandler(OnOpponentLeft);
         }
     }
 
@@ -687,7 +687,7 @@ public class GameManager : MonoBehaviour
     {
     }
 
-    private void OnOpponentLeft(PlayerLeftArgs args)
+    private void OnOpponentLeft(NetPlayer args)
     {
         _opponentLeft = true;
         EndRace();
@@ -715,7 +715,7 @@ public class GameManager : MonoBehaviour
         // Range(1, 3) returns 1 or 2. The solo car therefore starts in one of the two inner lanes.
         int num = UnityEngine.Random.Range(1, 3);
         float x = roadPositions[num];
-        myRoarCar = CarRepository.Instance().GetCar(PlayerData.SelectedCar);
+        myRoarCar = CarRepository.Instance().GetCar(GameSettings.SelectedVehicle);
         UpgradeManager.Instance().ApplyUpgrades(myRoarCar);
         myRoarCar.transform.position = new Vector3(x, 0f, roadSegments[0].position.z);
         cameraObj = myRoarCar.cameraObject;
@@ -728,14 +728,14 @@ public class GameManager : MonoBehaviour
     private void InitMultiplayer()
     {
         multiplayerUI.SetActive(true);
-        if (Multiplayer.Room().Players().Count == 2)
+        if (Multiplayer.Room().Players.Count == 2)
         {
-            Multiplayer.Room().AddListener(new RoomEventHandler(OnOpponentReady));
-            Multiplayer.Room().AddListener(new ConnectionHandler(OnConnectionChanged));
-            Multiplayer.Room().AddListener(new MessageHandler(OnMessage));
-            Multiplayer.Room().AddDataListener(new MessageHandler(OnData));
-            Multiplayer.Room().AddListener(new PlayerLeftHandler(OnOpponentLeft));
-            myRoarCar = CarRepository.Instance().GetCar(PlayerData.SelectedCar);
+            Multiplayer.Room().LeftRoom += new RoomEventHandler(OnOpponentReady);
+            Multiplayer.Room().RoomConnected += new ConnectionHandler(OnConnectionChanged);
+            Multiplayer.Room().PeersConnected += new MessageHandler(OnMessage);
+            Multiplayer.Room().PeersDisconnected += new MessageHandler(OnData);
+            Multiplayer.Room().PlayerLeft += new PlayerLeftHandler(OnOpponentLeft);
+            myRoarCar = CarRepository.Instance().GetCar(GameSettings.SelectedVehicle);
             UpgradeManager.Instance().ApplyUpgrades(myRoarCar);
             cameraObj = myRoarCar.cameraObject;
             myRoarCar.UpdateView();
@@ -756,9 +756,10 @@ public class GameManager : MonoBehaviour
                 rtmView.SetLane((byte)2);
                 myRoarCar.transform.position = new Vector3(roadPositions[2], 0f, roadSegments[0].position.z);
             }
-            Multiplayer.LocalPlayer().Attach(netEntity);
+            Multiplayer.LocalPlayer().Entity = netEntity;
             rtmView.Bind(Multiplayer.LocalPlayer());
-            Multiplayer.Room().RegisterPlayer(netEntity, rtmView);
+            Multiplayer.Room().RegisterView(netEntity, rtmView);
+            Multiplayer.Room().RegisterView(rtmView);
             StartCoroutine(WaitForOpponent());
         }
     }
@@ -804,22 +805,23 @@ public class GameManager : MonoBehaviour
         if (null != netEntity)
         {
             netEntity.isMine = false;
-            Multiplayer.RemotePlayer().Attach(netEntity);
+            Multiplayer.RemotePlayer().Entity = netEntity;
             RtmView component = netEntity.gameObject.GetComponent<RtmView>();
             component.Bind(Multiplayer.RemotePlayer());
-            if (Multiplayer.Room().Players()[0].IsHost())
+            if (Multiplayer.Room().Players[0].IsLocal)
             {
                 component.SetLane((byte)2);
                 float x = roadPositions[2];
                 netEntity.transform.position = new Vector3(x, 0f, roadSegments[0].position.z);
             }
-            else if (Multiplayer.Room().Players()[1].IsHost())
+            else if (Multiplayer.Room().Players[1].IsLocal)
             {
                 component.SetLane((byte)1);
                 float x2 = roadPositions[1];
                 netEntity.transform.position = new Vector3(x2, 0f, roadSegments[0].position.z);
             }
-            Multiplayer.Room().RegisterPlayer(netEntity, component);
+            Multiplayer.Room().RegisterView(netEntity, component);
+            Multiplayer.Room().RegisterView(component);
         }
     }
 

@@ -1,6 +1,5 @@
 using UnityEngine;
-using UnityEngine.UI;
-using 귤;
+using Racing;
 using UnityEngine.SocialPlatforms;
 
 /// <summary>
@@ -26,13 +25,13 @@ public class GarageManager : MonoBehaviour
 
     public void NextCar()
     {
-        carIndex = 귐.귤(carIndex + 1, CarRepository.귤().ace.Count);
+        carIndex = 귐.귤(carIndex + 1, CarRepository.Instance().ace.Count);
         ShowCar();
     }
 
     public void PreviousCar()
     {
-        carIndex = 귐.귤(carIndex - 1, CarRepository.귤().ace.Count);
+        carIndex = 귐.귤(carIndex - 1, CarRepository.Instance().ace.Count);
         ShowCar();
     }
 
@@ -45,7 +44,7 @@ public class GarageManager : MonoBehaviour
             Destroy(CurrentCar.gameObject);
         }
 
-        CurrentCar = CarRepository.귤().귤(carIndex);
+        CurrentCar = CarRepository.Instance().GetCar(carIndex);
         if (null != CurrentCar)
         {
             // Parenting to the holder makes the car turn with it in Update.
@@ -53,9 +52,9 @@ public class GarageManager : MonoBehaviour
             CurrentCar.transform.localPosition = new Vector3(0f, 0.8f, 0);
             CurrentCar.transform.localEulerAngles = Vector3.zero;
 
-            CurrentCar.긡();
-            CurrentCar.궼(긍.긥());
-            UpgradeManager.귤().귤(CurrentCar);
+            CurrentCar.UpdateView();
+            CurrentCar.궼(GameSettings.PlayerName);
+            UpgradeManager.Instance().ApplyUpgrades(CurrentCar);
         }
 
 
@@ -71,10 +70,10 @@ public class GarageManager : MonoBehaviour
         Time.timeScale = 1;
         AudioListener.pause = false;
         // If no entry matches, carIndex keeps its default of 0.
-        for (int i = 0; i < CarRepository.귤().ace.Count; i++)
+        for (int i = 0; i < CarRepository.Instance().ace.Count; i++)
         {
-            글 b = CarRepository.귤().ace[i];
-            if (b.귤 == 긍.귲())
+            글 b = CarRepository.Instance().ace[i];
+            if (b.귤 == GameSettings.SelectedVehicle)
             {
                 carIndex = i;
                 break;

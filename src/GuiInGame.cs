@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using UnityEngine.UI;
 
 public class GuiInGame : MonoBehaviour {
 	public UILabel agi;
@@ -128,79 +127,79 @@ public class GuiInGame : MonoBehaviour {
 	}
 
 	void Start() {
-		agy.GetComponent<GuiEventForwarder> ().귤 (
-			new System.Action<bool> (this.OnBrakeButton));
-		agz.GetComponent<GuiEventForwarder> ().귤 (
-			new System.Action<bool> (this.OnThrottleButton));
-		aha.GetComponent<GuiEventForwarder> ().귤 (
-			new System.Action<bool> (this.OnPauseButton));
-		ahb.GetComponent<GuiEventForwarder> ().귤 (
-			new System.Action<bool> (this.OnHornButton));
+		agy.GetComponent<GuiEventForwarder> ().Pressed +=
+			new System.Action<bool> (this.OnBrakeButton);
+		agz.GetComponent<GuiEventForwarder> ().Pressed +=
+			new System.Action<bool> (this.OnThrottleButton);
+		aha.GetComponent<GuiEventForwarder> ().Pressed +=
+			new System.Action<bool> (this.OnPauseButton);
+		ahb.GetComponent<GuiEventForwarder> ().Pressed +=
+			new System.Action<bool> (this.OnHornButton);
 
-		ahk.GetComponent<GuiEventForwarder> ().귤 (
-			new System.Action<bool> (this.OnResumeButton));
+		ahk.GetComponent<GuiEventForwarder> ().Pressed +=
+			new System.Action<bool> (this.OnResumeButton);
 
-		ahm.GetComponent<GuiEventForwarder> ().귤 (
-			new System.Action<bool> (this.OnRestartButton));
-		ahn.GetComponent<GuiEventForwarder> ().귤 (
-			new System.Action<bool> (this.OnQuitButton));
-		aho.GetComponent<GuiEventForwarder> ().귤 (
-			new System.Action<bool> (this.OnSettingsButton));
+		ahm.GetComponent<GuiEventForwarder> ().Pressed +=
+			new System.Action<bool> (this.OnRestartButton);
+		ahn.GetComponent<GuiEventForwarder> ().Pressed +=
+			new System.Action<bool> (this.OnQuitButton);
+		aho.GetComponent<GuiEventForwarder> ().Pressed +=
+			new System.Action<bool> (this.OnSettingsButton);
 
-		ajl.GetComponent<GuiEventForwarder> ().귤 (
-			new System.Action<bool> (this.OnControlOptionButton));
-		ajn.GetComponent<GuiEventForwarder> ().귤 (
-			new System.Action<bool> (this.OnSettingsSoundButton));
-		ajo.GetComponent<GuiEventForwarder> ().귤 (
-			new System.Action<bool> (this.OnSettingsDoneButton));
+		ajl.GetComponent<GuiEventForwarder> ().Pressed +=
+			new System.Action<bool> (this.OnControlOptionButton);
+		ajn.GetComponent<GuiEventForwarder> ().Pressed +=
+			new System.Action<bool> (this.OnSettingsSoundButton);
+		ajo.GetComponent<GuiEventForwarder> ().Pressed +=
+			new System.Action<bool> (this.OnSettingsDoneButton);
 
-		ahq.GetComponent<GuiEventForwarder> ().귤 (
-			new System.Action<bool> (this.OnSoundButton));
+		ahq.GetComponent<GuiEventForwarder> ().Pressed +=
+			new System.Action<bool> (this.OnSoundButton);
 
-		aif.GetComponent<GuiEventForwarder> ().귤 (
-			new System.Action<bool> (this.OnOnlineActionButton));
+		aif.GetComponent<GuiEventForwarder> ().Pressed +=
+			new System.Action<bool> (this.OnOnlineActionButton);
 
 		if (null != ahs) {
-			ahs.GetComponent<GuiEventForwarder> ().귤 (
-				new System.Action<bool> (this.OnOnlineActionButton));
+			ahs.GetComponent<GuiEventForwarder> ().Pressed +=
+				new System.Action<bool> (this.OnOnlineActionButton);
 		}
 
 		if (null != aht) {
-			aht.GetComponent<GuiEventForwarder> ().귤 (
-				new System.Action<bool> (this.OnOnlineSecondaryButton));
+			aht.GetComponent<GuiEventForwarder> ().Pressed +=
+				new System.Action<bool> (this.OnOnlineSecondaryButton);
 		}
 
-		ahx.GetComponent<GuiEventForwarder> ().귤 (
-			new System.Action<bool> (this.OnConfirmYes));
-		ahy.GetComponent<GuiEventForwarder> ().귤 (
-			new System.Action<bool> (this.OnConfirmNo));
+		ahx.GetComponent<GuiEventForwarder> ().Pressed +=
+			new System.Action<bool> (this.OnConfirmYes);
+		ahy.GetComponent<GuiEventForwarder> ().Pressed +=
+			new System.Action<bool> (this.OnConfirmNo);
 
-		aic.GetComponent<GuiEventForwarder> ().귤 (
-			new System.Action<bool> (this.OnShareButton));
-		aid.GetComponent<GuiEventForwarder> ().귤 (
-			new System.Action<bool> (this.OnResultGarageButton));
-		aie.GetComponent<GuiEventForwarder> ().귤 (
-			new System.Action<bool> (this.OnResultRestartButton));
+		aic.GetComponent<GuiEventForwarder> ().Pressed +=
+			new System.Action<bool> (this.OnShareButton);
+		aid.GetComponent<GuiEventForwarder> ().Pressed +=
+			new System.Action<bool> (this.OnResultGarageButton);
+		aie.GetComponent<GuiEventForwarder> ().Pressed +=
+			new System.Action<bool> (this.OnResultRestartButton);
 
-		aih.GetComponent<GuiEventForwarder> ().귤 (
-			new System.Action<bool> (this.OnWatchVideoButton));
-		aii.GetComponent<GuiEventForwarder> ().귤 (
-			new System.Action<bool> (this.OnDeclineVideoButton));
+		aih.GetComponent<GuiEventForwarder> ().Pressed +=
+			new System.Action<bool> (this.OnWatchVideoButton);
+		aii.GetComponent<GuiEventForwarder> ().Pressed +=
+			new System.Action<bool> (this.OnDeclineVideoButton);
 
-		ajd.GetComponent<GuiEventForwarder> ().귤 (
-			new System.Action<bool> (this.OnOnlineResultsGarageButton));
-		aje.GetComponent<GuiEventForwarder> ().귤 (
-			new System.Action<bool> (this.OnRematchButton));
+		ajd.GetComponent<GuiEventForwarder> ().Pressed +=
+			new System.Action<bool> (this.OnOnlineResultsGarageButton);
+		aje.GetComponent<GuiEventForwarder> ().Pressed +=
+			new System.Action<bool> (this.OnRematchButton);
 
-		ajq.GetComponent<GuiEventForwarder> ().귤 (
-			new System.Action<bool> (this.OnDisconnectedOkButton));
+		ajq.GetComponent<GuiEventForwarder> ().Pressed +=
+			new System.Action<bool> (this.OnDisconnectedOkButton);
 
-		GameManager.귤 ().adv += OnGameStateChanged;
-		GameManager.귤 ().adx += OnScoreAdded;
+		GameManager.Instance.onChangeGameState += OnGameStateChanged;
+		GameManager.Instance.onNearMiss += OnScoreAdded;
 
 		// Track start is taken once at Start from the first entry of adf; the progress markers
 		// measure every distance from this Z.
-		this.startZ = GameManager.귤 ().adf [0].position.z;
+		this.startZ = GameManager.Instance.roadSegments [0].position.z;
 
 		this.ahz.SetActive (false);
 
@@ -209,7 +208,7 @@ public class GuiInGame : MonoBehaviour {
 
 		AdmobHandler.궼 ();
 
-		bool isMenuMode = GameManager.궼 () == GameManager.el.귤;
+		bool isMenuMode = GameManager.Mode == GameManager.RaceMode.Demo;
 
 		this.agm.SetActive (isMenuMode);
 		this.agn.SetActive (!isMenuMode);
@@ -218,7 +217,7 @@ public class GuiInGame : MonoBehaviour {
 
 		// Stored volume is read as on/off with 0.5 as the threshold; SetSound only ever writes 1
 		// or 0.
-		if (global::귤.긍.금() > 0.5f) {
+		if (global::Racing.GameSettings.SoundVolume > 0.5f) {
 			AudioListener.volume = 1.0f;
 		} else {
 			AudioListener.volume = 0.0f;
@@ -232,16 +231,16 @@ public class GuiInGame : MonoBehaviour {
 
 		// Crash and continue handlers are hooked only outside online mode, so online races never
 		// offer a rewarded continue.
-		if (GameManager.궼 () == GameManager.el.금) {
+		if (GameManager.Mode == GameManager.RaceMode.Multiplayer) {
 			this.aha.gameObject.SetActive (false);
 		} else {
-			GameManager.귤 ().adz += this.OnCrash;
-			GameManager.귤 ().aea += this.ShowContinueOverlay;
+			GameManager.Instance.onCrashEnded += this.OnCrash;
+			GameManager.Instance.onCrash += this.ShowContinueOverlay;
 		}
 
-		if (global::귤.긷.궼() != null) {
-			global::귤.긷.궼 ().귤 (new global::귤.긘 (this.OnOpponentLeft));
-			global::귤.긷.궼 ().귤 (new global::귤.귘 (this.OnDisconnected));
+		if (global::Racing.Multiplayer.Room() != null) {
+			global::Racing.Multiplayer.Room().PlayerLeft += new global::Racing.PlayerLeftHandler (this.OnOpponentLeft);
+			global::Racing.Multiplayer.Room().LeftRoom += new global::Racing.RoomEventHandler (this.OnDisconnected);
 		}
 
 		UpdateControlOptionLabel ();
@@ -265,8 +264,8 @@ public class GuiInGame : MonoBehaviour {
 			this.ContinueRace ();
 			return;
 		}
-		GameManager.귤 ().그();
-		GameManager.귤 ().귔();
+		GameManager.Instance.OnAppResume();
+		GameManager.Instance.EndRace();
 	}
 
 	/// <summary>
@@ -278,8 +277,8 @@ public class GuiInGame : MonoBehaviour {
 			this.ContinueRace ();
 			return;
 		}
-		GameManager.귤 ().그();
-		GameManager.귤 ().귔();
+		GameManager.Instance.OnAppResume();
+		GameManager.Instance.EndRace();
 	}
 
 	private bool rewardedVideoCompleted;
@@ -291,22 +290,22 @@ public class GuiInGame : MonoBehaviour {
 	private UnityEngine.Coroutine scoreCoroutine;
 
 	private void OnCrash() {
-		if (GameManager.귤 ().금() == GameManager.em.궼) {
+		if (GameManager.Instance.State == GameManager.GameState.Playing) {
 			// Only one continue per race: after ContinueRace sets continued, any later crash skips
 			// the video offer.
 			if (continued) {
-				GameManager.귤 ().귔();
+				GameManager.Instance.EndRace();
 			} else {
-				// The continue offer needs both a ready rewarded video and the player's Z below
-				// zero; otherwise the crash goes straight to 귔 with no offer.
-				if (IsRewardedVideoReady () && GameManager.귤 ().adm.transform.position.z < 0f)
+				// The continue offer needs both a ready rewarded video and the player's Z past
+				// zero; otherwise the crash goes straight to EndRace with no offer.
+				if (IsRewardedVideoReady () && GameManager.Instance.myRoarCar.transform.position.z > 0f)
 				{
-					GameManager.귤 ().긮();
+					GameManager.Instance.OnAppPause();
 					this.aig.SetActive (true);
 				}
 				else
 				{
-					GameManager.귤 ().귔();
+					GameManager.Instance.EndRace();
 				}
 			}
 		}
@@ -321,19 +320,19 @@ public class GuiInGame : MonoBehaviour {
 		this.ajq.gameObject.SetActive (true);
 	}
 
-	void OnOpponentLeft(global::귤.귚 player) {
+	void OnOpponentLeft(global::Racing.NetPlayer player) {
 		this.ajc.text = "Opponent left the race";
 		this.aje.gameObject.SetActive (false);
 	}
 
 	/// <summary>
-	/// Removes the 긷 and Chartboost handlers added in Start so a destroyed screen gets no
+	/// Removes the Multiplayer and Chartboost handlers added in Start so a destroyed screen gets no
 	/// callbacks; the GameManager events are not removed here.
 	/// </summary>
 	void OnDestroy() {
-		if (global::귤.긷.궼() != null) {
-			global::귤.긷.궼 ().궼 (new global::귤.긘 (this.OnOpponentLeft));
-			global::귤.긷.궼 ().궼 (new global::귤.귘 (this.OnDisconnected));
+		if (global::Racing.Multiplayer.Room() != null) {
+			global::Racing.Multiplayer.Room().PlayerLeft -= new global::Racing.PlayerLeftHandler (this.OnOpponentLeft);
+			global::Racing.Multiplayer.Room().LeftRoom -= new global::Racing.RoomEventHandler (this.OnDisconnected);
 		}
 
 		ChartboostSDK.Chartboost.didCompleteRewardedVideo -= OnChartboostVideoCompleted;
@@ -344,7 +343,7 @@ public class GuiInGame : MonoBehaviour {
 		this.ago.gameObject.SetActive (false);
 		this.agp.gameObject.SetActive (false);
 
-		if (GameManager.궼 () == GameManager.el.귤) {
+		if (GameManager.Mode == GameManager.RaceMode.Demo) {
 			this.agk.SetActive (false);
 			this.agl.SetActive (true);
 
@@ -377,7 +376,7 @@ public class GuiInGame : MonoBehaviour {
 			this.ahc.gameObject.SetActive (this.ahd.activeSelf);
 
 			if (this.ahd.activeSelf) {
-				this.ahc.alpha = GameManager.귤 ().긇();
+				this.ahc.alpha = GameManager.Instance.CrashProgress;
 			}
 
 			this.CheckRematch ();
@@ -385,10 +384,10 @@ public class GuiInGame : MonoBehaviour {
 			this.HandleTilt ();
 
 			if (this.throttlePressed) {
-				GameManager.귤 ().adm.긔();
+				GameManager.Instance.myRoarCar.긔();
 			}
 			if (this.brakePressed) {
-				GameManager.귤 ().adm.긁();
+				GameManager.Instance.myRoarCar.긁();
 			}
 
 			if (this.hornPressed) {
@@ -401,8 +400,8 @@ public class GuiInGame : MonoBehaviour {
 			// Multiplier HUD refreshes on odd frames and progress markers on even frames,
 			// spreading the per-frame UI work.
 			if (Time.frameCount % 2 == 1) {
-				float multiplierFill = GameManager.귤 ().귚();
-				int multiplier = GameManager.귤 ().귿();
+				float multiplierFill = GameManager.Instance.ComboTimePercent;
+				int multiplier = GameManager.Instance.Combo;
 
 				this.agv.SetActive (multiplierFill > 0f && multiplier > 1);
 
@@ -412,11 +411,11 @@ public class GuiInGame : MonoBehaviour {
 
 			this.UpdateSpeed ();
 
-			if (GameManager.귤 ().금() == GameManager.em.귤) {
-				this.agr.text = GameManager.귤 ().긥 ().ToString ();
+			if (GameManager.Instance.State == GameManager.GameState.Ready) {
+				this.agr.text = GameManager.Instance.Countdown.ToString ();
 
-				if (GameManager.궼 () == GameManager.el.금) {
-					this.agr.gameObject.SetActive (global::귤.긷.귛 ());
+				if (GameManager.Mode == GameManager.RaceMode.Multiplayer) {
+					this.agr.gameObject.SetActive (global::Racing.Multiplayer.IsOpponentReady());
 					this.ShowOpponentInfo ();
 				} else {
 					this.agr.gameObject.SetActive (true);
@@ -428,19 +427,19 @@ public class GuiInGame : MonoBehaviour {
 			// The countdown beep plays once each time the value changes: ajs on reaching 0, ajr
 			// for other non-negative values. lastCountdown is updated every frame so a value never
 			// repeats its sound.
-			if (null != this.ajr && GameManager.궼 () != GameManager.el.귤 && GameManager.귤 ().긥 () >= 0 &&
-				GameManager.귤 ().긥 () != this.lastCountdown) {
-				if (GameManager.귤 ().긥 () == 0) {
+			if (null != this.ajr && GameManager.Mode != GameManager.RaceMode.Demo && GameManager.Instance.Countdown >= 0 &&
+				GameManager.Instance.Countdown != this.lastCountdown) {
+				if (GameManager.Instance.Countdown == 0) {
 					this.ajs.Play ();
 				} else {
 					this.ajr.Play ();
 				}
 			}
-			this.lastCountdown = GameManager.귤 ().긥 ();
+			this.lastCountdown = GameManager.Instance.Countdown;
 
-			if (GameManager.궼 () == GameManager.el.금) {
-				if (GameManager.귤 ().금() == GameManager.em.귤) {
-					this.ags.gameObject.SetActive (!global::귤.긷.귛());
+			if (GameManager.Mode == GameManager.RaceMode.Multiplayer) {
+				if (GameManager.Instance.State == GameManager.GameState.Ready) {
+					this.ags.gameObject.SetActive (!global::Racing.Multiplayer.IsOpponentReady());
 				} else {
 					this.ags.gameObject.SetActive (false);
 				}
@@ -448,23 +447,23 @@ public class GuiInGame : MonoBehaviour {
 				// While the online results panel is open it is refilled every frame, so the labels
 				// follow late score and opponent status changes.
 				if (this.aij.activeSelf) {
-					if (global::귤.긷.귒()) {
+					if (global::Racing.Multiplayer.귒()) {
 						this.ajc.text = "Opponent is ready!";
 					}
 
-					bool localWon = GameManager.귤().귷() == GameManager.eo.궼;
-					bool opponentWon = GameManager.귤().귷() == GameManager.eo.금;
+					bool localWon = GameManager.Instance.Result == GameManager.RaceResult.Win;
+					bool opponentWon = GameManager.Instance.Result == GameManager.RaceResult.Lose;
 
 					this.ais.gameObject.SetActive (localWon);
 					this.ajb.gameObject.SetActive (opponentWon);
 
-					this.ain.text = GameManager.귤().귆().ToString();
-					this.aio.text = GameManager.귤().귮().ToString();
-					this.aip.text = GameManager.귤().귧().ToString();
+					this.ain.text = GameManager.Instance.ScoreCoins.ToString();
+					this.aio.text = GameManager.Instance.Bonus.ToString();
+					this.aip.text = GameManager.Instance.Coins.ToString();
 
-					this.aiw.text = GameManager.귤().귐().ToString();
-					this.aix.text = GameManager.귤().귂().ToString();
-					this.aiz.text = GameManager.귤().긡().ToString();
+					this.aiw.text = GameManager.Instance.OpponentScoreCoins.ToString();
+					this.aix.text = GameManager.Instance.OpponentBonus.ToString();
+					this.aiz.text = GameManager.Instance.OpponentCoins.ToString();
 
 					// Bonus labels swap by winner: the winner's row reads "Winner Bonus" and the
 					// other "Finish Bonus"; with no winner both read "Finish Bonus".
@@ -488,15 +487,15 @@ public class GuiInGame : MonoBehaviour {
 					// Falls back to the "motoUnknown" sprite when the opponent's bike name is not
 					// known to CarRepository.
 					string opponentSprite = "motoUnknown";
-					if (CarRepository.귤().금(global::귤.긷.긭())) {
-						opponentSprite = global::귤.긷.긭();
+					if (CarRepository.Instance().금(global::Racing.Multiplayer.OpponentCarId())) {
+						opponentSprite = global::Racing.Multiplayer.OpponentCarId();
 					}
 
 					this.aiv.spriteName = opponentSprite;
-					this.aim.spriteName = global::귤.긍.귲();
+					this.aim.spriteName = global::Racing.GameSettings.SelectedVehicle;
 				} else {
 
-					if (GameManager.귤().금() == GameManager.em.궼 && Time.frameCount % 2 == 0) {
+					if (GameManager.Instance.State == GameManager.GameState.Playing && Time.frameCount % 2 == 0) {
 						UpdateProgressMarkers ();
 					}
 				}
@@ -517,33 +516,33 @@ public class GuiInGame : MonoBehaviour {
 	/// </summary>
 	void OnApplicationPause(bool pauseStatus) {
 		if (pauseStatus) {
-			if (GameManager.궼 () == GameManager.el.궼) {
-				if (GameManager.귤 ().금() == GameManager.em.궼) {
+			if (GameManager.Mode == GameManager.RaceMode.Single) {
+				if (GameManager.Instance.State == GameManager.GameState.Playing) {
 					PauseGame();
 				}
-			} else if (GameManager.궼 () == GameManager.el.금) {
+			} else if (GameManager.Mode == GameManager.RaceMode.Multiplayer) {
 				this.ajp.gameObject.SetActive (true);
 			}
 		}
 	}
 
 	private void HandleTilt() {
-		if (null == GameManager.귤 ().adm) {
+		if (null == GameManager.Instance.myRoarCar) {
 			return;
 		}
 		// Tilt is amplified six times and clamped, so about ±0.17 of lateral acceleration already
 		// gives full steering.
-		GameManager.귤 ().adm.귤 (Mathf.Clamp (Input.acceleration.x * 6f, -1f, 1f));
+		GameManager.Instance.myRoarCar.귤 (Mathf.Clamp (Input.acceleration.x * 6f, -1f, 1f));
 	}
 
 	/// <summary>
-	/// In online mode after the race ends, a new race loads once both checks on 긷 pass;
+	/// In online mode after the race ends, a new race loads once both checks on Multiplayer pass;
 	/// RestartLevel runs every frame they hold until loadOperation is set, and from then Update no
 	/// longer calls this.
 	/// </summary>
 	private void CheckRematch() {
-		if (GameManager.궼 () == GameManager.el.금 && GameManager.귤 ().금() == GameManager.em.금) {
-			if (global::귤.긷.긥() && global::귤.긷.귒()) {
+		if (GameManager.Mode == GameManager.RaceMode.Multiplayer && GameManager.Instance.State == GameManager.GameState.Finished) {
+			if (global::Racing.Multiplayer.긥() && global::Racing.Multiplayer.귒()) {
 				RestartLevel();
 			}
 		}
@@ -578,19 +577,19 @@ public class GuiInGame : MonoBehaviour {
 			} else if (ahu.activeSelf) {
 				CloseConfirm();
 			} else {
-				if (GameManager.궼() == GameManager.el.귤) {
+				if (GameManager.Mode == GameManager.RaceMode.Demo) {
 					ConfirmQuitGame();
 				} else {
 					// Always true here, since an open confirm was already handled by the branch
 					// above.
 					if (!ahu.activeSelf) {
-						if (GameManager.궼() == GameManager.el.금) {
+						if (GameManager.Mode == GameManager.RaceMode.Multiplayer) {
 							ConfirmQuitToGarage();
 						} else {
-							if (GameManager.귤() .금() == GameManager.em.긜)
+							if (GameManager.Instance.State == GameManager.GameState.Paused)
 							{
 								ResumeGame ();
-							} else if (GameManager.귤() .금() == GameManager.em.궼)
+							} else if (GameManager.Instance.State == GameManager.GameState.Playing)
 							{
 								PauseGame ();
 							}
@@ -600,14 +599,14 @@ public class GuiInGame : MonoBehaviour {
 			}
 		}
 
-		if (null == GameManager.귤().adm) return;
+		if (null == GameManager.Instance.myRoarCar) return;
 
-		if (Input.GetKey(KeyCode.UpArrow)) GameManager.귤().adm.긔();
-		if (Input.GetKey(KeyCode.LeftArrow)) GameManager.귤().adm.귢();
-		if (Input.GetKey(KeyCode.RightArrow)) GameManager.귤().adm.긖();
-		if (Input.GetKey(KeyCode.DownArrow)) GameManager.귤().adm.긁();
+		if (Input.GetKey(KeyCode.UpArrow)) GameManager.Instance.myRoarCar.긔();
+		if (Input.GetKey(KeyCode.LeftArrow)) GameManager.Instance.myRoarCar.귢();
+		if (Input.GetKey(KeyCode.RightArrow)) GameManager.Instance.myRoarCar.긖();
+		if (Input.GetKey(KeyCode.DownArrow)) GameManager.Instance.myRoarCar.긁();
 		if (Input.GetKeyUp(KeyCode.H))
-			GameManager.귤().adm.궺();
+			GameManager.Instance.myRoarCar.궺();
 
 		if (Input.GetKeyUp(KeyCode.F1)) {
 			Application.CaptureScreenshot(System.DateTime.Now.ToString("yyyy-MM-dd-HH-mm-ss") + ".png");
@@ -615,10 +614,10 @@ public class GuiInGame : MonoBehaviour {
 	}
 
 	private void UpdateSpeed() {
-		RoarCar car = GameManager.귤().adm;
+		RoarCar car = GameManager.Instance.myRoarCar;
 
 		if (null != car) {
-			this.agq.text = string.Format("{0}", (int) Mathf.Abs(car.긷()));
+			this.agq.text = string.Format("{0}", (int) Mathf.Abs(car.currSpeed));
 		}
 	}
 
@@ -634,7 +633,7 @@ public class GuiInGame : MonoBehaviour {
 	/// Pausing is refused in online mode; Start also hides the pause button there.
 	/// </summary>
 	private void OnPauseButton(bool pressed) {
-		if (pressed && GameManager.궼() != GameManager.el.금)
+		if (pressed && GameManager.Mode != GameManager.RaceMode.Multiplayer)
 		{
 			PauseGame();
 		}
@@ -644,7 +643,7 @@ public class GuiInGame : MonoBehaviour {
 		this.hornPressed = pressed;
 
 		if (this.hornPressed) {
-			GameManager.귤().adm.궺();
+			GameManager.Instance.myRoarCar.궺();
 		}
 	}
 
@@ -653,7 +652,7 @@ public class GuiInGame : MonoBehaviour {
 	/// </summary>
 	private void OnResumeButton(bool pressed) {
 		if (pressed) {
-			if (GameManager.궼() == GameManager.el.귤) {
+			if (GameManager.Mode == GameManager.RaceMode.Demo) {
 				QuitToGarage();
 			} else {
 				ResumeGame();
@@ -667,7 +666,7 @@ public class GuiInGame : MonoBehaviour {
 	/// </summary>
 	private void OnRestartButton(bool pressed) {
 		if (pressed) {
-			if (GameManager.귤().금() == GameManager.em.금) {
+			if (GameManager.Instance.State == GameManager.GameState.Finished) {
 				RestartLevel();
 			} else {
 				ConfirmRestart ();
@@ -677,7 +676,7 @@ public class GuiInGame : MonoBehaviour {
 
 	private void OnQuitButton(bool pressed) {
 		if (pressed) {
-			if (GameManager.귤().금() == GameManager.em.금) {
+			if (GameManager.Instance.State == GameManager.GameState.Finished) {
 				QuitToGarage();
 			} else {
 				ConfirmQuitToGarage();
@@ -693,7 +692,7 @@ public class GuiInGame : MonoBehaviour {
 
 	private void OnSoundButton(bool pressed) {
 		if (pressed) {
-			if (global::귤.긍.금() > 0.5f) {
+			if (global::Racing.GameSettings.SoundVolume > 0.5f) {
 				this.SetSound(false);
 			} else {
 				this.SetSound(true);
@@ -703,10 +702,10 @@ public class GuiInGame : MonoBehaviour {
 
 	private void SetSound(bool enabled) {
 		if (enabled) {
-			global::귤.긍.궼(1f);
+			global::Racing.GameSettings.SoundVolume = 1f;
 			AudioListener.volume = 1.0f;
 		} else {
-			global::귤.긍.궼(0f);
+			global::Racing.GameSettings.SoundVolume = 0f;
 			AudioListener.volume = 0.0f;
 		}
 
@@ -714,19 +713,19 @@ public class GuiInGame : MonoBehaviour {
 	}
 
 	private void OnOnlineActionButton(bool pressed) {
-		if (pressed && global::귤.긷.궼() != null) {
-			global::귤.긷.궼().긛 ();
+		if (pressed && global::Racing.Multiplayer.Room() != null) {
+			global::Racing.Multiplayer.Room().ShowLeaderboard();
 		}
 	}
 
 	private void OnOnlineSecondaryButton(bool pressed) {
-		if (pressed && global::귤.긷.궼() != null) {
-			global::귤.긷.궼().긮 ();
+		if (pressed && global::Racing.Multiplayer.Room() != null) {
+			global::Racing.Multiplayer.Room().ShowAchievements();
 		}
 	}
 
 	private void UpdateControlOptionLabel() {
-		if (global::귤.긍.긳()) {
+		if (global::Racing.GameSettings.PrimaryOption) {
 			this.ajm.text = "On";
 		} else {
 			this.ajm.text = "Off";
@@ -734,7 +733,7 @@ public class GuiInGame : MonoBehaviour {
 	}
 
 	private void UpdateSoundLabel() {
-		if (global::귤.긍.금() > 0.5f) {
+		if (global::Racing.GameSettings.SoundVolume > 0.5f) {
 			this.ahr.gameObject.SetActive (false);
 			this.긲.text = "On";
 		} else {
@@ -745,10 +744,10 @@ public class GuiInGame : MonoBehaviour {
 
 	private void OnControlOptionButton(bool pressed) {
 		if (pressed) {
-			global::귤.긍.금 (!global::귤.긍.긳 ());
+			global::Racing.GameSettings.PrimaryOption = !global::Racing.GameSettings.PrimaryOption;
 
-			if (null != GameManager.귤().adm) {
-				GameManager.귤().adm.긥 (global::귤.긍.긳 ());
+			if (null != GameManager.Instance.myRoarCar) {
+				GameManager.Instance.myRoarCar.긥 (global::Racing.GameSettings.PrimaryOption);
 			}
 
 			this.UpdateControlOptionLabel();
@@ -757,7 +756,7 @@ public class GuiInGame : MonoBehaviour {
 
 	private void OnSettingsSoundButton(bool pressed) {
 		if (pressed) {
-			if (global::귤.긍.금() > 0.5f) {
+			if (global::Racing.GameSettings.SoundVolume > 0.5f) {
 				SetSound(false);
 			} else {
 				SetSound(true);
@@ -767,7 +766,7 @@ public class GuiInGame : MonoBehaviour {
 
 	private void OnSettingsDoneButton(bool pressed) {
 		if (pressed) {
-			global::귤.긍.긏 ();
+			global::Racing.GameSettings.Save();
 			this.ajk.gameObject.SetActive (false);
 		}
 	}
@@ -812,7 +811,7 @@ public class GuiInGame : MonoBehaviour {
 			if (IsRewardedVideoReady()) {
 				ShowRewardedVideo ();
 			} else {
-				GameManager.귤().귔();
+				GameManager.Instance.EndRace();
 			}
 		}
 	}
@@ -820,8 +819,8 @@ public class GuiInGame : MonoBehaviour {
 	private void OnDeclineVideoButton(bool pressed) {
 		if (pressed) {
 			this.aig.gameObject.SetActive (false);
-			GameManager.귤().그();
-			GameManager.귤().귔();
+			GameManager.Instance.OnAppResume();
+			GameManager.Instance.EndRace();
 		}
 	}
 
@@ -834,7 +833,7 @@ public class GuiInGame : MonoBehaviour {
 
 	private void OnRematchButton(bool pressed) {
 		if (pressed) {
-			global::귤.긷.귔 ();
+			global::Racing.Multiplayer.귔 ();
 			this.ait.gameObject.SetActive (true);
 			this.aje.gameObject.SetActive (false);
 		}
@@ -881,9 +880,9 @@ public class GuiInGame : MonoBehaviour {
 	/// </summary>
 	private void ContinueRace() {
 		this.continued = true;
-		GameManager.귤().그();
+		GameManager.Instance.OnAppResume();
 		this.ahd.SetActive(false);
-		GameManager.귤().귤(true);
+		GameManager.Instance.ContinueRequested = true;
 	}
 
 	/// <summary>
@@ -945,9 +944,9 @@ public class GuiInGame : MonoBehaviour {
 	private void UpdateProgressMarkers() {
 		// Markers are only moved while an opponent object exists; otherwise they keep their last
 		// positions.
-		if (null != global::귤.긷.긜().긜()) {
+		if (null != global::Racing.Multiplayer.RemotePlayer().Entity) {
 
-			float finishZ = GameManager.귤().ady.transform.position.z;
+			float finishZ = GameManager.Instance.multiplayerUI.transform.position.z;
 			float start = this.startZ;
 
 			float roadHalfWidth = 6f;
@@ -958,8 +957,8 @@ public class GuiInGame : MonoBehaviour {
 			float totalDistance = Mathf.Abs(finishZ - start);
 			float barBigHeight = ahf.height;
 
-			float playerDistance = Mathf.Abs(GameManager.귤().adm.transform.position.z - start);
-			float opponentDistance = Mathf.Abs(global::귤.긷.긜().긜().transform.position.z - start);
+			float playerDistance = Mathf.Abs(GameManager.Instance.myRoarCar.transform.position.z - start);
+			float opponentDistance = Mathf.Abs(global::Racing.Multiplayer.RemotePlayer().Entity.transform.position.z - start);
 
 			// Maps distance along the track into the vertical bar, from -height/2 at the start to
 			// +height/2 at the finish. Example: 300 of 1200 units on a 400-high bar gives
@@ -970,11 +969,11 @@ public class GuiInGame : MonoBehaviour {
 			Vector3 localPosition = this.ahg.transform.localPosition;
 			// Lateral offset scaled so a rider at x = ±6 (roadHalfWidth) sits on the bar edge; x =
 			// 3 on a 100-wide bar gives 50 * 0.5 = 25.
-			float playerX = halfBarWidth * (GameManager.귤().adm.transform.position.x / roadHalfWidth);
+			float playerX = halfBarWidth * (GameManager.Instance.myRoarCar.transform.position.x / roadHalfWidth);
 			this.ahg.transform.localPosition = new Vector3(playerX, playerY, localPosition.z);
 
 			Vector3 opponentLocalPosition = this.ahh.transform.localPosition;
-			float opponentX = halfBarWidth * (global::귤.긷.긜().긜().transform.position.x / roadHalfWidth);
+			float opponentX = halfBarWidth * (global::Racing.Multiplayer.RemotePlayer().Entity.transform.position.x / roadHalfWidth);
 			this.ahh.transform.localPosition = new Vector3(opponentX, opponentY, opponentLocalPosition.z);
 		}
 	}
@@ -985,7 +984,7 @@ public class GuiInGame : MonoBehaviour {
 	private void OnGameStateChanged() {
 		this.ahp.gameObject.SetActive (false);
 
-		if (GameManager.귤().금() == GameManager.em.긜) {
+		if (GameManager.Instance.State == GameManager.GameState.Paused) {
 			this.agk.SetActive(false);
 			this.agl.SetActive(true);
 
@@ -997,7 +996,7 @@ public class GuiInGame : MonoBehaviour {
 			this.ahp.text = "GAME PAUSED";
 
 			AdmobHandler.귤();
-		} else if (GameManager.귤().금() == GameManager.em.궼) {
+		} else if (GameManager.Instance.State == GameManager.GameState.Playing) {
 			this.agk.SetActive(true);
 			this.ahi.PlayReverse ();
 			this.ahj.PlayReverse ();
@@ -1005,34 +1004,34 @@ public class GuiInGame : MonoBehaviour {
 
 			AdmobHandler.궼();
 
-			if (GameManager.궼() == GameManager.el.금) {
+			if (GameManager.Mode == GameManager.RaceMode.Multiplayer) {
 				this.ShowProgressBar ();
 			}
-		} else if (GameManager.귤().금() == GameManager.em.금) {
+		} else if (GameManager.Instance.State == GameManager.GameState.Finished) {
 			this.agk.SetActive(false);
 			
-			switch(GameManager.궼())
+			switch(GameManager.Mode)
 			{
-			case GameManager.el.궼:
+			case GameManager.RaceMode.Single:
 				AdmobHandler.귤();
 				break;
 			}
 			
-			if (GameManager.궼() == GameManager.el.금) {
+			if (GameManager.Mode == GameManager.RaceMode.Multiplayer) {
 				this.ShowOnlineResults();
 			} else {
 				base.StartCoroutine(ShowInterstitialDelayed ());
 
 				this.ahz.SetActive (true);
 
-				this.aia.text = GameManager.귤 ().귌().ToString();
-				this.aib.text = GameManager.귤 ().귧().ToString();
+				this.aia.text = GameManager.Instance.Score.ToString();
+				this.aib.text = GameManager.Instance.Coins.ToString();
 			}
 
-			// At race end the rider is switched by 긛 (true) and given the 긍.긥 () value.
-			if (null != GameManager.귤().adm) {
-				GameManager.귤().adm.긛 (true);
-				GameManager.귤().adm.귤 (global::귤.긍.긥 ());
+			// At race end the rider is switched by 긛 (true) and given GameSettings.PlayerName.
+			if (null != GameManager.Instance.myRoarCar) {
+				GameManager.Instance.myRoarCar.긛 (true);
+				GameManager.Instance.myRoarCar.귤 (global::Racing.GameSettings.PlayerName);
 			}
 		}
 	}
@@ -1040,33 +1039,33 @@ public class GuiInGame : MonoBehaviour {
 	private void ShowOnlineResults() {
 		this.aij.SetActive (true);
 
-		this.air.text = global::귤.긷.금().궼();
+		this.air.text = global::Racing.Multiplayer.LocalPlayer().DisplayName;
 
-		if (global::귤.긷.긜() != null) {
-			this.aja.text = global::귤.긷.긜().궼();
+		if (global::Racing.Multiplayer.RemotePlayer() != null) {
+			this.aja.text = global::Racing.Multiplayer.RemotePlayer().DisplayName;
 		}
 	}
 
 	private void ShowOpponentInfo() {
 		this.ajf.SetActive (true);
 
-		this.ajg.spriteName = global::귤.긍.귲();
-		this.ajh.text = global::귤.긷.금().궼();
+		this.ajg.spriteName = global::Racing.GameSettings.SelectedVehicle;
+		this.ajh.text = global::Racing.Multiplayer.LocalPlayer().DisplayName;
 
 		string opponentSprite = "motoUnknown";
-		if (CarRepository.귤().금(global::귤.긷.긭())) {
-			opponentSprite = global::귤.긷.긭();
+		if (CarRepository.Instance().금(global::Racing.Multiplayer.OpponentCarId())) {
+			opponentSprite = global::Racing.Multiplayer.OpponentCarId();
 		}
 
 		this.aji.spriteName = opponentSprite;
-		this.ajj.text = global::귤.긷.긜().궼();
+		this.ajj.text = global::Racing.Multiplayer.RemotePlayer().DisplayName;
 	}
 
 	/// <summary>
 	/// A new bonus stops the running animation so only one floating label moves at a time.
 	/// </summary>
 	private void OnScoreAdded(bool pressed) {
-		this.agt.text = GameManager.귤().귌().ToString();
+		this.agt.text = GameManager.Instance.Score.ToString();
 
 		if (null != this.scoreCoroutine) {
 			StopCoroutine(this.scoreCoroutine);
@@ -1087,13 +1086,13 @@ public class GuiInGame : MonoBehaviour {
 		
 		this.agu.gameObject.transform.localPosition = new Vector3 (y, 0.0f, 0.0f);
 
-		if (GameManager.귤 ().adm.기() > 0f) {
+		if (GameManager.Instance.myRoarCar.BoostTime() > 0f) {
 			this.agu.color = Color.green;
 		} else {
 			this.agu.color = this.bonusColor;
 		}
 
-		this.agu.text = string.Format ("+{0}", GameManager.귤 ().긹 ());
+		this.agu.text = string.Format ("+{0}", GameManager.Instance.NearMissPoints);
 		this.agu.alpha = 1f;
 		this.agu.gameObject.SetActive (true);
 
@@ -1129,11 +1128,11 @@ public class GuiInGame : MonoBehaviour {
 	}
 	
 	private void PauseGame() {
-		GameManager.귤().긛();
+		GameManager.Instance.PauseRace();
 	}
 	
 	private void ResumeGame() {
-		GameManager.귤().긏();
+		GameManager.Instance.ResumeRace();
 	}
 	
 	private void RestartLevel() {
@@ -1141,11 +1140,11 @@ public class GuiInGame : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Online mode first tells 긷 to leave the session before the garage loads.
+	/// Online mode first tells Multiplayer to leave the session before the garage loads.
 	/// </summary>
 	private void QuitToGarage() {
-		if (GameManager.궼() == GameManager.el.금) {
-			global::귤.긷.궼().귒 ();
+		if (GameManager.Mode == GameManager.RaceMode.Multiplayer) {
+			global::Racing.Multiplayer.Room().LeaveRoom();
 		}
 
 		this.LoadLevel("garage");

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-namespace 귤
+namespace Racing
 {
 	/// <summary>
 	/// Static store of player settings and progress, backed by PlayerPrefs.
@@ -36,6 +36,10 @@ namespace 귤
 		public const string KeyExperience = "13";
 
 		public const string KeySecondaryOption = "14";
+
+		public const string KeyTotalDistance = "15";
+
+		public const string KeyWins = "16";
 
 		public const float DefaultMusicVolume = 1f;
 
@@ -75,6 +79,10 @@ namespace 귤
 
 		private static int selectedIndex;
 
+		private static int totalDistance;
+
+		private static int wins;
+
 		private static bool isFirstLaunch;
 
 		private static bool secondaryOption;
@@ -94,6 +102,8 @@ namespace 귤
 			GameSettings.Level = 0;
 			GameSettings.Experience = 0;
 			GameSettings.SelectedIndex = -1;
+			GameSettings.TotalDistance = 0;
+			GameSettings.Wins = 0;
 			GameSettings.UnlockedVehicles = new List<string>();
 			GameSettings.OwnedItems = new List<string>();
 			// Load overwrites every default assigned above, including both lists; the assignments
@@ -236,6 +246,30 @@ namespace 귤
 			}
 		}
 
+		public static int TotalDistance
+		{
+			get
+			{
+				return GameSettings.totalDistance;
+			}
+			set
+			{
+				GameSettings.totalDistance = value;
+			}
+		}
+
+		public static int Wins
+		{
+			get
+			{
+				return GameSettings.wins;
+			}
+			set
+			{
+				GameSettings.wins = value;
+			}
+		}
+
 		public static bool IsFirstLaunch
 		{
 			get
@@ -297,6 +331,8 @@ namespace 귤
 			GameSettings.Level = 0;
 			GameSettings.Experience = 0;
 			GameSettings.SelectedIndex = -1;
+			GameSettings.TotalDistance = 0;
+			GameSettings.Wins = 0;
 			GameSettings.UnlockedVehicles = new List<string>();
 			GameSettings.OwnedItems = new List<string>();
 			// The list was just created empty, so this always adds the starting bike.
@@ -341,6 +377,10 @@ namespace 귤
 			GameSettings.Experience = 길.귤(string10, 0);
 			string string11 = PlayerPrefs.GetString("12");
 			GameSettings.SelectedIndex = 길.귤(string11, -1);
+			string string15 = PlayerPrefs.GetString("15");
+			GameSettings.TotalDistance = 길.귤(string15, 0);
+			string string16 = PlayerPrefs.GetString("16");
+			GameSettings.Wins = 길.귤(string16, 0);
 			string string12 = PlayerPrefs.GetString("2");
 			// Missing or unparseable entries fall back to 1, so a fresh install reports a first
 			// launch.
@@ -384,6 +424,10 @@ namespace 귤
 			PlayerPrefs.SetString("13", value10);
 			string value11 = 길.귤(GameSettings.SelectedIndex);
 			PlayerPrefs.SetString("12", value11);
+			string value15 = 길.귤(GameSettings.TotalDistance);
+			PlayerPrefs.SetString("15", value15);
+			string value16 = 길.귤(GameSettings.Wins);
+			PlayerPrefs.SetString("16", value16);
 			// Saving always stores 0 here, so any launch after the first save is no longer treated
 			// as the first, whatever IsFirstLaunch holds in memory.
 			string value12 = 길.귤(0);

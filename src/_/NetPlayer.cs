@@ -1,4 +1,4 @@
-namespace 귤
+namespace Racing
 {
 /// <summary>
 /// Roster entry for one room participant; Id is fixed at construction and is the key used for host

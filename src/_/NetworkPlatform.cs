@@ -4,7 +4,7 @@ using System.Collections.ObjectModel;
 using System.Runtime.CompilerServices;
 using UnityEngine;
 
-namespace 귤
+namespace Racing
 {
 /// <summary>
 /// 네트워크와 게임 사이의 통로
@@ -29,15 +29,15 @@ public abstract class NetworkPlatform
 
 	// 이벤트
 	private 귀 roomSetupProgress;
-	private 귵 roomConnected;
-	private 귘 leftRoom;
-	private 긴 peersConnected;
-	private 긴 peersDisconnected;
-	private 긘 playerLeft;
+	private ConnectionHandler roomConnected;
+	private RoomEventHandler leftRoom;
+	private MessageHandler peersConnected;
+	private MessageHandler peersDisconnected;
+	private PlayerLeftHandler playerLeft;
 	private 귱 messageReceived;
-	private 귘 gameLoaded;
-	private 귘 gameSaved;
-	private 귘 savedGameFailed;
+	private RoomEventHandler gameLoaded;
+	private RoomEventHandler gameSaved;
+	private RoomEventHandler savedGameFailed;
 
 	// 내 플레이어와 호스트
 	private NetPlayer localPlayer;
@@ -91,7 +91,7 @@ public abstract class NetworkPlatform
 	}
 
 	// 룸 연결 결과
-	public event 귵 RoomConnected {
+	public event ConnectionHandler RoomConnected {
 		[MethodImpl(MethodImplOptions.Synchronized)]
 		add {
 			this.roomConnected += value;
@@ -103,7 +103,7 @@ public abstract class NetworkPlatform
 	}
 
 	// 룸에서 나감
-	public event 귘 LeftRoom {
+	public event RoomEventHandler LeftRoom {
 		[MethodImpl(MethodImplOptions.Synchronized)]
 		add {
 			this.leftRoom += value;
@@ -115,7 +115,7 @@ public abstract class NetworkPlatform
 	}
 
 	// 룸에 참가
-	public event 긴 PeersConnected {
+	public event MessageHandler PeersConnected {
 		[MethodImpl(MethodImplOptions.Synchronized)]
 		add {
 			this.peersConnected += value;
@@ -127,7 +127,7 @@ public abstract class NetworkPlatform
 	}
 
 	// 룸에 참가자 이탈
-	public event 긴 PeersDisconnected {
+	public event MessageHandler PeersDisconnected {
 		[MethodImpl(MethodImplOptions.Synchronized)]
 		add {
 			this.peersDisconnected += value;
@@ -139,7 +139,7 @@ public abstract class NetworkPlatform
 	}
 
 	// 룸을 떠난 참가자
-	public event 긘 PlayerLeft {
+	public event PlayerLeftHandler PlayerLeft {
 		[MethodImpl(MethodImplOptions.Synchronized)]
 		add {
 			this.playerLeft += value;
@@ -163,7 +163,7 @@ public abstract class NetworkPlatform
 	}
 
 	// 저장된 게임 불러오기 완료
-	public event 귘 GameLoaded {
+	public event RoomEventHandler GameLoaded {
 		[MethodImpl(MethodImplOptions.Synchronized)]
 		add {
 			this.gameLoaded += value;
@@ -175,7 +175,7 @@ public abstract class NetworkPlatform
 	}
 
 	// 게임 저장 완료
-	public event 귘 GameSaved {
+	public event RoomEventHandler GameSaved {
 		[MethodImpl(MethodImplOptions.Synchronized)]
 		add {
 			this.gameSaved += value;
@@ -187,7 +187,7 @@ public abstract class NetworkPlatform
 	}
 
 	// 저장공간 작업 실패
-	public event 귘 SavedGameFailed {
+	public event RoomEventHandler SavedGameFailed {
 		[MethodImpl(MethodImplOptions.Synchronized)]
 		add {
 			this.savedGameFailed += value;

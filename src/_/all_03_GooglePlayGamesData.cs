@@ -1,6 +1,6 @@
 using System.Runtime.InteropServices;
 
-namespace 귤
+namespace Racing
 {
 // 플레이어 정보교환
 
@@ -102,6 +102,14 @@ public struct ChatPacket : 귿
 	}
 }
 
+// 교통 차량 하나: 모델, 차선, z
+public struct TrafficCarData
+{
+	public byte model;
+	public byte lane;
+	public float z;
+}
+
 // 까망구슬
 public struct BlackMarblePacket : 귿
 {
@@ -113,12 +121,12 @@ public struct BlackMarblePacket : 귿
 	/// null or of the wrong size.
 	/// </summary>
 	[MarshalAs(UnmanagedType.ByValArray, SizeConst=40)]
-	public 긶[] Marbles;
+	public TrafficCarData[] Marbles;
 
 	public static BlackMarblePacket Create()
 	{
 		BlackMarblePacket result;
-		result.Marbles = new 긶[Count];
+		result.Marbles = new TrafficCarData[Count];
 		return result;
 	}
 

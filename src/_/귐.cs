@@ -1,0 +1,16 @@
+namespace Racing
+{
+public static class 귐
+{
+	/// <summary>
+	/// Wraps value into 0 .. count-1, so stepping past either end comes round to the other.
+	/// </summary>
+	public static int 귤(int value, int count)
+	{
+		if(count <= 0)
+			return 0;
+
+		return ((value % count) + count) % count;
+	}
+}
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+namespace Racing
+{
+/// <summary>
+/// One bike of the CarRepository: its name (귤) and its prefab.
+/// </summary>
+[System.Serializable]
+public class 글
+{
+	public string 귤;
+	public GameObject prefab;
+}
+}
