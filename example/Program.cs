@@ -39,6 +39,7 @@ public static class Program
     {
         EngineHost.DataPath = args.Length > 0 ? args[0] : Path.Combine(Path.GetTempPath(), "racing-example");
         Scenes.Register();
+        UnityEngine.Random.InitState(1);
         string line;
         while (!EngineHost.QuitRequested && (line = Console.ReadLine()) != null)
         {
@@ -84,10 +85,7 @@ public static class Program
         {
             case "help": Console.WriteLine(Help); break;
             case "mode": Mode(Arg(words, 1), words.Length > 2 ? words[2] : "host"); break;
-            case "load":
-                EngineHost.LoadScene(Arg(words, 1));
-                Report();
-                break;
+            case "load": EngineHost.LoadScene(Arg(words, 1)); break;
             case "key":
                 EngineHost.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), Arg(words, 1)), Arg(words, 2) == "down");
                 break;
@@ -267,8 +265,11 @@ public static class Program
             now["countdown"] = manager.State == GameManager.GameState.Ready ? manager.Countdown.ToString() : "-";
             now["score"] = manager.Score + (manager.NearMissPoints > 0 ? " (last near miss +" + manager.NearMissPoints + ", combo " + manager.Combo + ")" : "");
             now["bike"] = manager.myRoarCar && !manager.myRoarCar.bodyObject.activeSelf ? "crashed" : "riding";
-            now["result"] = manager.State == GameManager.GameState.Finished
-                ? manager.Result + ", race coins " + manager.Coins : "-";
+            now["race coins"] = manager.Coins.ToString();
+            if (GameManager.Mode == GameManager.RaceMode.Multiplayer)
+            {
+                now["result"] = manager.State == GameManager.GameState.Finished ? manager.Result.ToString() : "-";
+            }
         }
         GarageManager garage = GarageManager.Instance;
         if (garage && garage.CurrentCar)
@@ -290,7 +291,11 @@ public static class Program
         foreach (KeyValuePair<string, string> entry in now)
         {
             string before;
-            if (!_seen.TryGetValue(entry.Key, out before) || before != entry.Value)
+            if (!_seen.TryGetValue(entry.Key, out before) && entry.Key.StartsWith("panel") && entry.Value == "hidden")
+            {
+                _seen[entry.Key] = entry.Value;
+            }
+            else if (before != entry.Value)
             {
                 Console.WriteLine("  [" + Time.time.ToString("0.00", Invariant) + "s] " + entry.Key + ": " + entry.Value);
                 _seen[entry.Key] = entry.Value;

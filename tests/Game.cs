@@ -38,6 +38,7 @@ public abstract class Game : IDisposable
 
     public void Dispose()
     {
+        Assert.DoesNotContain(EngineHost.Log, line => line.StartsWith("exception"));
         EngineHost.Reset();
     }
 

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Android Java bridge, for running the game without Android: a plain record of the objects made, the calls they get and the activities started.
+// Stand-in for Unity's Android Java bridge, for running the game without Android: a plain record of the intent that is built and the activities started.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -20,16 +20,10 @@ namespace UnityEngine
         public AndroidJavaObject(string className, params object[] args)
         {
             ClassName = className;
-            ConstructorArgs = args ?? new object[0];
-            Calls = new List<CallRecord>();
             Extras = new Dictionary<string, object>();
         }
 
         public string ClassName { get; private set; }
-
-        public object[] ConstructorArgs { get; private set; }
-
-        public List<CallRecord> Calls { get; private set; }
 
         public string Action { get; private set; }
 
@@ -99,7 +93,6 @@ namespace UnityEngine
             {
                 args = new object[0];
             }
-            Calls.Add(new CallRecord(methodName, args));
             if (ClassName == "android.content.Intent")
             {
                 if (methodName == "setAction" && args.Length == 1)
@@ -123,19 +116,6 @@ namespace UnityEngine
                     StartedActivities.Add(intent);
                 }
             }
-        }
-
-        public class CallRecord
-        {
-            public CallRecord(string method, object[] args)
-            {
-                Method = method;
-                Args = args;
-            }
-
-            public string Method { get; private set; }
-
-            public object[] Args { get; private set; }
         }
     }
 

@@ -357,7 +357,7 @@ namespace UnityEngine
             Coroutine co = new Coroutine(this, routine);
             if (routine == null || isDestroyed || !gameObject.activeInHierarchy)
             {
-                Debug.LogError("Coroutine couldn't be started because the game object '" + name + "' is inactive.");
+                EngineHost.Log.Add("log error Coroutine couldn't be started because the game object '" + name + "' is inactive.");
                 co.finished = true;
                 return co;
             }
@@ -385,7 +385,6 @@ namespace UnityEngine
             }
         }
 
-        public void StopAllCoroutines() => World.StopAll(this);
     }
 
     public class YieldInstruction
@@ -494,7 +493,6 @@ namespace UnityEngine
         }
 
         public void Rotate(float xAngle, float yAngle, float zAngle) => localRotation = localRotation * Quaternion.Euler(xAngle, yAngle, zAngle);
-        public void Translate(Vector3 translation) => position = position + rotation * translation;
 
         public void SetParent(Transform newParent, bool worldPositionStays)
         {

@@ -14,7 +14,6 @@ namespace UnityEngine
 
         public static float time => (float)now;
         public static float deltaTime => FrameLength * scale;
-        public static float unscaledDeltaTime => FrameLength;
 
         public static float timeScale
         {
@@ -187,18 +186,6 @@ namespace UnityEngine
             values[key] = value ?? "";
         }
 
-        public static bool HasKey(string key)
-        {
-            EnsureLoaded();
-            return values.ContainsKey(key);
-        }
-
-        public static void DeleteAll()
-        {
-            EnsureLoaded();
-            values.Clear();
-        }
-
         public static void Save()
         {
             EnsureLoaded();
@@ -235,13 +222,6 @@ namespace UnityEngine
         }
     }
 
-    public static class Debug
-    {
-        public static void Log(object message) => EngineHost.Log.Add("log " + message);
-        public static void LogWarning(object message) => EngineHost.Log.Add("log warning " + message);
-        public static void LogError(object message) => EngineHost.Log.Add("log error " + message);
-    }
-
     public static class AudioListener
     {
         public static bool pause;
@@ -271,14 +251,12 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float farClipPlane = 1000f;
-        public float nearClipPlane = 0.3f;
     }
 
     public class Rigidbody : Component
     {
         public Vector3 force;
         public Vector3 torque;
-        public Vector3 velocity;
 
         public void AddForce(Vector3 f) => force += f;
         public void AddTorque(Vector3 t) => torque += t;
@@ -295,13 +273,10 @@ namespace UnityEngine
         public Collision(GameObject other, Vector3 relativeVelocity)
         {
             gameObject = other;
-            collider = other == null ? null : other.GetComponent<Collider>();
             this.relativeVelocity = relativeVelocity;
         }
 
         public GameObject gameObject { get; private set; }
-
-        public Collider collider { get; private set; }
 
         public Vector3 relativeVelocity { get; private set; }
     }

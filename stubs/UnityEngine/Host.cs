@@ -70,26 +70,6 @@ namespace UnityEngine
 
         public static void MakePrefab(GameObject root) => World.MakePrefab(root);
 
-        // Runs build with Awake held back, then marks the returned tree as a prefab so it never awakes.
-        public static GameObject BuildPrefab(Func<GameObject> build)
-        {
-            GameObject root;
-            World.BeginBuild();
-            try
-            {
-                root = build();
-                if (root != null)
-                {
-                    World.MakePrefab(root);
-                }
-            }
-            finally
-            {
-                World.EndBuild();
-            }
-            return root;
-        }
-
         public static void Reset()
         {
             World.Reset();

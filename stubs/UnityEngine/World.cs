@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
-using System.Runtime.ExceptionServices;
 
 namespace UnityEngine
 {
@@ -105,6 +104,7 @@ namespace UnityEngine
 
         // Messages
 
+        // As in Unity, an exception in a message is logged and the frame goes on.
         private static object Invoke(MethodInfo m, object target, object[] args)
         {
             try
@@ -113,9 +113,14 @@ namespace UnityEngine
             }
             catch (TargetInvocationException e)
             {
-                ExceptionDispatchInfo.Capture(e.InnerException).Throw();
-                throw;
+                LogException(e.InnerException);
+                return null;
             }
+        }
+
+        private static void LogException(Exception e)
+        {
+            EngineHost.Log.Add("exception " + e.GetType().Name + ": " + e.Message);
         }
 
         private static MethodInfo FindMessage(Type type, string name)
@@ -200,10 +205,11 @@ namespace UnityEngine
                 {
                     more = co.routine.MoveNext();
                 }
-                catch
+                catch (Exception e)
                 {
+                    LogException(e);
                     Stop(co);
-                    throw;
+                    return;
                 }
                 if (!more)
                 {
