@@ -193,6 +193,8 @@ public class OnlineRaceTests : Game
         }
         Assert.IsType<RoomJoinPacket>(SentPackets().Last());
         RunUntil(() => GameManager.Instance != finished, 2f);
+        // The new race starts clean: it waits for the opponent to say ready again.
+        Scenes.Run(4f);
         Assert.Equal(GameManager.GameState.Ready, Manager.State);
     }
 
@@ -225,5 +227,37 @@ public class OnlineRaceTests : Game
         Assert.True(Gui.ajq.gameObject.activeSelf);
         Touch(Gui.ajq);
         RunUntil(() => Application.loadedLevelName == "garage", 2f);
+    }
+
+    [Fact]
+    public void EveryPacketRoundTripsAndAnUnknownIdOrAShortBufferGivesNull()
+    {
+        LobbyJoinPacket lobby = Ready("moto3");
+        lobby.Data2 = 7;
+        RoomJoinPacket room = new RoomJoinPacket();
+        room.Room = 2;
+        room.Extra = -5;
+        PositionPacket position = Result(1.25f, 3);
+        position.Value7 = -4f;
+        ChatPacket chat = new ChatPacket();
+        chat.Message = "gg";
+        BlackMarblePacket traffic = BlackMarblePacket.Create();
+        traffic.Marbles[39].lane = 3;
+        traffic.Marbles[39].z = 99.5f;
+        foreach (귿 packet in new 귿[] { lobby, room, position, chat, traffic })
+        {
+            byte[] bytes = 귦.귤(packet, 9);
+            byte who = 0;
+            귿 back = 귦.귤(bytes, ref who);
+            Assert.IsType(packet.GetType(), back);
+            Assert.Equal(9, who);
+            Assert.Equal(bytes, 귦.귤(back, 9));
+            Assert.Null(귦.귤(bytes.Take(bytes.Length - 1).ToArray(), ref who));
+        }
+        byte target = 0;
+        Assert.Equal("moto3", ((LobbyJoinPacket)귦.귤(귦.귤(lobby, 255), ref target)).Text);
+        Assert.Equal(99.5f, ((BlackMarblePacket)귦.귤(귦.귤(traffic, 255), ref target)).Marbles[39].z);
+        Assert.Null(귦.귤(new byte[] { 6, 255, 0, 0, 0, 0 }, ref target));
+        Assert.Null(귦.귤(new byte[] { 1 }, ref target));
     }
 }

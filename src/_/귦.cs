@@ -18,6 +18,8 @@ public static class 귦
 		IntPtr _ptr = Marshal.AllocHGlobal(_size);
 		try
 		{
+			// Zeroed first, so padding and the rest of a short string go out as zeros.
+			Marshal.Copy(new byte[_size], 0, _ptr, _size);
 			Marshal.StructureToPtr(data, _ptr, false);
 			Marshal.Copy(_ptr, _buffer, 2, _size);
 		}

@@ -1,4 +1,4 @@
-// Stand-in for Unity's engine services (Time, Input, Application, PlayerPrefs, Debug, audio, physics bits, meshes), written for running the game's code without Unity.
+// Stand-in for Unity's engine services (Time, Input, Application, PlayerPrefs, audio, physics bits, meshes), written for running the game's code without Unity.
 using System;
 using System.Collections.Generic;
 using System.IO;
