@@ -117,14 +117,6 @@ namespace GooglePlayGames.BasicApi.Multiplayer
             }
         }
 
-        public void RoomSetupProgress(float percent)
-        {
-            if (Listener != null)
-            {
-                Listener.OnRoomSetupProgress(percent);
-            }
-        }
-
         public void ConnectRoom(bool success)
         {
             if (Listener != null)
@@ -152,14 +144,6 @@ namespace GooglePlayGames.BasicApi.Multiplayer
             if (Listener != null)
             {
                 Listener.OnParticipantLeft(left);
-            }
-        }
-
-        public void PeersConnected(params string[] ids)
-        {
-            if (Listener != null)
-            {
-                Listener.OnPeersConnected(ids);
             }
         }
 
