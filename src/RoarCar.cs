@@ -61,7 +61,7 @@ public class RoarCar : MonoBehaviour
             else if (Time.frameCount - _lastInputFrame > 1)
             {
                 // With neither throttle nor brake the bike eases off toward the mode's start speed.
-                currSpeed = Mathf.MoveTowards(currSpeed, Mathf.Min(GameManager.Instance.StartSpeed, maxSpeed), drag * Time.deltaTime);
+                currSpeed = Mathf.MoveTowards(currSpeed, RestartSpeed(), drag * Time.deltaTime);
             }
         }
         float step = currSpeed * SPEED_TO_UNITS * Time.deltaTime;

@@ -143,4 +143,18 @@ public class SoloRaceTests : SoloRace
         Assert.NotEmpty((string)intent.Extras["android.intent.extra.SUBJECT"]);
         Assert.StartsWith("https://", (string)intent.Extras["android.intent.extra.TEXT"]);
     }
+
+    [Fact]
+    public void TheHornSoundsAndBoostsAndABoostedNearMissCountsDouble()
+    {
+        EngineHost.SetKey(KeyCode.H, true);
+        Scenes.Frame();
+        EngineHost.SetKey(KeyCode.H, false);
+        Scenes.Frame();
+        Assert.Contains("play horn", EngineHost.Log);
+        Assert.True(Bike.BoostTime() > 0f);
+        PlaceCar(3f, 40f, 0f);
+        Scenes.Run(2f);
+        Assert.Equal(10, Manager.Score);
+    }
 }
