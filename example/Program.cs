@@ -182,7 +182,7 @@ public static class Program
         {
             throw new ArgumentException("call takes Type.Method");
         }
-        Type type = typeof(GameManager).Assembly.GetType(parts[0]) ?? typeof(Multiplayer).Assembly.GetType("Racing." + parts[0]);
+        Type type = typeof(GameManager).Assembly.GetType(parts[0]);
         Component component = type == null ? null : EngineHost.SceneObjects.Select(o => o.GetComponent(type)).FirstOrDefault(c => c != null);
         if (null == component)
         {
