@@ -25,6 +25,9 @@ public static class Program
   run <seconds>                          run at 60 frames a second, printing what the game did
   show                                   print the state
   video chartboost|unity                 load a rewarded video
+  app pause|resume                       the app goes to the background or comes back
+  signin [silent]|signout                sign in to Play Games or out
+  cloud save|load                        save the player's data to the cloud or load it back
   opponent ready [bike]|traffic|ride <z>|finish <seconds> <score>|score <n>|leave|rematch
   invite <variant> [auto]                deliver an invitation
   quit";
@@ -40,6 +43,11 @@ public static class Program
         EngineHost.DataPath = args.Length > 0 ? args[0] : Path.Combine(Path.GetTempPath(), "racing-example");
         Scenes.Register();
         UnityEngine.Random.InitState(1);
+        // As the game's launch does: the platform is there before any invitation comes.
+        NetworkPlatform platform = Multiplayer.Room();
+        platform.GameSaved += () => Console.WriteLine("  cloud: saved");
+        platform.GameLoaded += () => Console.WriteLine("  cloud: loaded");
+        platform.SavedGameFailed += () => Console.WriteLine("  cloud: failed");
         string line;
         while (!EngineHost.QuitRequested && (line = Console.ReadLine()) != null)
         {
@@ -111,9 +119,59 @@ public static class Program
                 {
                     Chartboost.LoadRewardedVideo(CBLocation.GameOver);
                 }
-                else
+                else if (words[1] == "unity")
                 {
                     Advertisement.Load("rewardedVideoZone");
+                }
+                else
+                {
+                    throw new ArgumentException("unknown video network '" + words[1] + "'");
+                }
+                break;
+            case "app":
+                if (Arg(words, 1) != "pause" && words[1] != "resume")
+                {
+                    throw new ArgumentException("unknown app action '" + words[1] + "'");
+                }
+                // As Unity does when the app loses or regains focus.
+                foreach (GameObject obj in EngineHost.SceneObjects)
+                {
+                    obj.SendMessage("OnApplicationPause", words[1] == "pause");
+                }
+                Report();
+                break;
+            case "signin":
+            case "signout":
+                if (words[0] == "signout")
+                {
+                    Multiplayer.Room().SignOut();
+                }
+                else if (words.Length == 1)
+                {
+                    Multiplayer.Room().SignIn();
+                }
+                else if (words[1] == "silent")
+                {
+                    Multiplayer.Room().SignInSilently();
+                }
+                else
+                {
+                    throw new ArgumentException("unknown sign-in '" + words[1] + "'");
+                }
+                Console.WriteLine("  signed in: " + (Multiplayer.Room().IsSignedIn() ? "yes" : "no"));
+                break;
+            case "cloud":
+                if (Arg(words, 1) == "save")
+                {
+                    Multiplayer.Room().SaveGame();
+                }
+                else if (words[1] == "load")
+                {
+                    Multiplayer.Room().LoadGame();
+                }
+                else
+                {
+                    throw new ArgumentException("unknown cloud action '" + words[1] + "'");
                 }
                 break;
             case "opponent": Opponent(words); Report(); break;
@@ -336,7 +394,7 @@ public static class Program
             }
         }
         MeshCombiner scenery = UnityEngine.Object.FindObjectOfType<MeshCombiner>();
-        if (scenery)
+        if (scenery && null != scenery.GetComponent<MeshFilter>().mesh)
         {
             Mesh mesh = scenery.GetComponent<MeshFilter>().mesh;
             Console.WriteLine("  scenery: " + mesh.vertexCount + " vertices, " + mesh.triangles.Length / 3 + " triangles, first " + mesh.vertices[0]);

@@ -121,6 +121,8 @@ public static class Scenes
         manager.hitSound = Sound(sounds, "hit");
         manager.bumpSound = Sound(sounds, "bump");
         manager.nearMissSound = Sound(sounds, "nearMiss");
+        manager.explosionClip = new AudioClip();
+        manager.explosionClip.name = "explosion";
         manager.multiplayerUI = new GameObject("finish");
         manager.multiplayerUI.transform.position = new Vector3(0f, 0f, FinishZ);
         GameObject line = Child(manager.multiplayerUI, "finishLine");

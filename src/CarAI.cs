@@ -42,7 +42,9 @@ public class CarAI : MonoBehaviour
         GameManager.Instance.OnCarHit(isFatal);
         if (isFatal)
         {
-            // The wreck leaves the road so the respawned bike does not meet it again.
+            GameManager.Instance.Explode(transform.position);
+            // Online, the wreck leaves the road so the respawned bike does not meet it again;
+            // solo traffic cars have no id.
             GameManager.Instance.DisableTrafficCar(_id);
         }
     }

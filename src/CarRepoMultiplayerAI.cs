@@ -22,7 +22,7 @@ public class CarRepoMultiplayerAI : MonoBehaviour
 
     public static GameObject GetCar(int index)
     {
-        if (null == _instance || index < 0 || index >= _instance.cars.Count)
+        if (index < 0 || index >= _instance.cars.Count)
         {
             return null;
         }

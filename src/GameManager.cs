@@ -727,6 +727,7 @@ public class GameManager : MonoBehaviour
 
     private void InitMultiplayer()
     {
+        Multiplayer.OnRaceLoaded();
         multiplayerUI.SetActive(true);
         if (Multiplayer.Room().Players.Count == 2)
         {
@@ -834,6 +835,11 @@ public class GameManager : MonoBehaviour
             yield return new WaitForSeconds(1f);
             Countdown = COUNTDOWN_SECONDS - i;
             i++;
+        }
+        // A race that ended during its countdown (the opponent left) is not started.
+        if (State == GameState.Finished)
+        {
+            yield break;
         }
         // Race time starts from ResetRace, after the three one-second ticks.
         Multiplayer.OnRaceStarted();

@@ -197,8 +197,8 @@ public class GuiInGame : MonoBehaviour {
 		GameManager.Instance.onChangeGameState += OnGameStateChanged;
 		GameManager.Instance.onNearMiss += OnScoreAdded;
 
-		// Track start is taken once at Start from the first entry of adf; the progress markers
-		// measure every distance from this Z.
+		// Track start is taken once at Start from the first entry of roadSegments; the progress
+		// markers measure every distance from this Z.
 		this.startZ = GameManager.Instance.roadSegments [0].position.z;
 
 		this.ahz.SetActive (false);

@@ -60,8 +60,13 @@ public class RoarCar : MonoBehaviour
             }
             else if (Time.frameCount - _lastInputFrame > 1)
             {
-                // With neither throttle nor brake the bike eases off toward the mode's start speed.
+                // With neither throttle nor brake the bike moves toward the mode's start speed.
                 currSpeed = Mathf.MoveTowards(currSpeed, RestartSpeed(), drag * Time.deltaTime);
+            }
+            else if (currSpeed > maxSpeed)
+            {
+                // Past a boost, held input brings the bike back to its top speed.
+                currSpeed = Mathf.MoveTowards(currSpeed, maxSpeed, drag * Time.deltaTime);
             }
         }
         float step = currSpeed * SPEED_TO_UNITS * Time.deltaTime;

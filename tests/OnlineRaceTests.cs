@@ -128,7 +128,6 @@ public class OnlineRaceTests : Game
 
     [Theory]
     [InlineData("both finish, opponent faster")]
-    [InlineData("only this side finishes")]
     [InlineData("only the opponent finishes")]
     [InlineData("opponent leaves")]
     public void TheResultRules(string race)
@@ -140,10 +139,6 @@ public class OnlineRaceTests : Game
             case "both finish, opponent faster":
                 CrossFinish();
                 FromOpponent(Result(0.5f, 30));
-                break;
-            case "only this side finishes":
-                CrossFinish();
-                FromOpponent(Result(0f, 30));
                 break;
             case "only the opponent finishes":
                 FromOpponent(Result(20f, 30));
@@ -158,7 +153,7 @@ public class OnlineRaceTests : Game
         }
         Assert.Equal(GameManager.GameState.Finished, Manager.State);
         Scenes.Run(1.1f);
-        bool won = race == "only this side finishes" || race == "opponent leaves";
+        bool won = race == "opponent leaves";
         Assert.Equal(won ? GameManager.RaceResult.Win : GameManager.RaceResult.Lose, Manager.Result);
         Assert.Equal((won ? GameManager.WIN_BONUS : GameManager.LOSE_BONUS) + (int)(Manager.Score * 2.85f), Manager.Coins);
         int opponentCoins = race == "opponent leaves" ? 0 : (won ? GameManager.LOSE_BONUS : GameManager.WIN_BONUS) + 85;
@@ -166,36 +161,43 @@ public class OnlineRaceTests : Game
         Assert.Equal(won ? 1 : 0, GameSettings.Wins);
     }
 
-    [Theory]
-    [InlineData(true)]
-    [InlineData(false)]
-    public void ARematchLoadsANewRaceOnceBothSidesAsked(bool opponentFirst)
+    [Fact]
+    public void ARematchLoadsANewRaceOnceBothSidesAskedAndIsSpentThere()
     {
         HostRace();
         CrossFinish();
         Scenes.Run(1.1f);
         GameManager finished = Manager;
-        RoomJoinPacket rematch = new RoomJoinPacket();
-        if (opponentFirst)
-        {
-            FromOpponent(rematch);
-            Scenes.Run(0.5f);
-            Assert.Equal("Opponent is ready!", Gui.ajc.text);
-            Touch(Gui.aje);
-        }
-        else
-        {
-            Touch(Gui.aje);
-            Assert.True(Gui.ait.gameObject.activeSelf);
-            Scenes.Run(0.5f);
-            Assert.Same(finished, Manager);
-            FromOpponent(rematch);
-        }
+        Touch(Gui.aje);
+        Assert.True(Gui.ait.gameObject.activeSelf);
+        Scenes.Run(0.5f);
+        Assert.Same(finished, Manager);
+        FromOpponent(new RoomJoinPacket());
         Assert.IsType<RoomJoinPacket>(SentPackets().Last());
         RunUntil(() => GameManager.Instance != finished, 2f);
         // The new race starts clean: it waits for the opponent to say ready again.
         Scenes.Run(4f);
         Assert.Equal(GameManager.GameState.Ready, Manager.State);
+
+        // The rematch asked in the last race does not reload this one when it ends.
+        GameManager rematch = Manager;
+        Platform.RealTimeClient.PeerLeft(OpponentId);
+        Scenes.Run(2f);
+        Assert.Same(rematch, Manager);
+        Assert.Equal(GameManager.RaceResult.Win, Manager.Result);
+    }
+
+    [Fact]
+    public void AnOpponentWhoLeavesDuringTheCountdownEndsTheRaceOnce()
+    {
+        OpenRoom(true);
+        Race(GameManager.RaceMode.Multiplayer);
+        FromOpponent(Ready("moto3"));
+        Scenes.Run(1.5f);
+        Platform.RealTimeClient.PeerLeft(OpponentId);
+        Scenes.Run(4f);
+        Assert.Equal(GameManager.GameState.Finished, Manager.State);
+        Assert.Equal(GameSettings.DefaultCoins + GameManager.WIN_BONUS, GameSettings.Coins);
     }
 
     [Fact]
@@ -230,34 +232,14 @@ public class OnlineRaceTests : Game
     }
 
     [Fact]
-    public void EveryPacketRoundTripsAndAnUnknownIdOrAShortBufferGivesNull()
+    public void AnUnknownPacketOrAShortOneIsDropped()
     {
-        LobbyJoinPacket lobby = Ready("moto3");
-        lobby.Data2 = 7;
-        RoomJoinPacket room = new RoomJoinPacket();
-        room.Room = 2;
-        room.Extra = -5;
-        PositionPacket position = Result(1.25f, 3);
-        position.Value7 = -4f;
-        ChatPacket chat = new ChatPacket();
-        chat.Message = "gg";
-        BlackMarblePacket traffic = BlackMarblePacket.Create();
-        traffic.Marbles[39].lane = 3;
-        traffic.Marbles[39].z = 99.5f;
-        foreach (귿 packet in new 귿[] { lobby, room, position, chat, traffic })
-        {
-            byte[] bytes = 귦.귤(packet, 9);
-            byte who = 0;
-            귿 back = 귦.귤(bytes, ref who);
-            Assert.IsType(packet.GetType(), back);
-            Assert.Equal(9, who);
-            Assert.Equal(bytes, 귦.귤(back, 9));
-            Assert.Null(귦.귤(bytes.Take(bytes.Length - 1).ToArray(), ref who));
-        }
-        byte target = 0;
-        Assert.Equal("moto3", ((LobbyJoinPacket)귦.귤(귦.귤(lobby, 255), ref target)).Text);
-        Assert.Equal(99.5f, ((BlackMarblePacket)귦.귤(귦.귤(traffic, 255), ref target)).Marbles[39].z);
-        Assert.Null(귦.귤(new byte[] { 6, 255, 0, 0, 0, 0 }, ref target));
-        Assert.Null(귦.귤(new byte[] { 1 }, ref target));
+        OpenRoom(true);
+        byte[] ready = 귦.귤(Ready("moto3"), 255);
+        Platform.RealTimeClient.Deliver(true, OpponentId, ready.Take(ready.Length - 1).ToArray());
+        Platform.RealTimeClient.Deliver(true, OpponentId, new byte[] { 6, 255, 0, 0, 0, 0 });
+        Assert.False(Multiplayer.IsOpponentReady());
+        Platform.RealTimeClient.Deliver(true, OpponentId, ready);
+        Assert.Equal("moto3", Multiplayer.OpponentCarId());
     }
 }

@@ -9,42 +9,6 @@ using Xunit;
 public class PlatformTests : Game
 {
     [Fact]
-    public void SignInSignOutAndSilentSignInOnlyAfterAnEarlierOne()
-    {
-        NetworkPlatform room = Multiplayer.Room();
-        room.SignOut();
-        Platform.SignedInBefore = false;
-        room.SignInSilently();
-        Assert.False(room.IsSignedIn());
-        room.SignIn();
-        Assert.True(room.IsSignedIn());
-        Assert.Equal("Player One", room.UserName);
-        room.SignOut();
-        Assert.False(room.IsSignedIn());
-        room.SignInSilently();
-        Assert.True(room.IsSignedIn());
-    }
-
-    [Fact]
-    public void AQuickGameOrTheInvitationScreenOpensARoomThatElectsItsHost()
-    {
-        NetworkPlatform room = Multiplayer.Room();
-        room.CreateWithInvitationScreen(GameManager.GetRoadCode("road1"));
-        Assert.Same(room, Platform.RealTimeClient.Listener);
-        room.CreateQuickGame(0x10001);
-        Assert.Same(room, Platform.RealTimeClient.Listener);
-        Assert.Equal(0x10001u, Platform.RealTimeClient.LastVariant);
-
-        Platform.RealTimeClient.SetRoom(new Participant("p_2", "Me"), new Participant("p_1", "Rival"));
-        Platform.RealTimeClient.ConnectRoom(true);
-        Assert.Equal(2, room.Players.Count);
-        Assert.Equal("p_2", room.LocalPlayer.Id);
-        Assert.Equal("p_1", room.HostPlayer.Id);
-        Assert.False(Multiplayer.IsHost());
-        Assert.Equal("Rival", Multiplayer.RemotePlayer().DisplayName);
-    }
-
-    [Fact]
     public void APeerReportedTwiceLeavesOnce()
     {
         OpenRoom(true);

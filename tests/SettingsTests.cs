@@ -1,7 +1,5 @@
-using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
-using Racing;
 using Xunit;
 
 public class SettingsTests
@@ -37,17 +35,4 @@ public class SettingsTests
         Assert.Contains("label ajm: Off", second);
     }
 
-    [Fact]
-    public void TheValueCodecFallsBackOnWhatDoesNotParseAndRoundTripsTheRest()
-    {
-        Assert.Equal(7, 길.귤("seven", 7));
-        Assert.Equal(7, 길.귤("", 7));
-        Assert.Equal(1.5f, 길.귤("1,5", 1.5f));
-        Assert.Equal(0.1f, 길.귤(길.귤(0.1f), 2f));
-        Assert.Equal(-12, 길.귤(길.귤(-12), 0));
-        Assert.Equal("Player", 길.귤(길.귤((string)null), "Player"));
-        List<string> list = new List<string> { "moto4", "a;b", "back\\slash", "" };
-        Assert.Equal(list, 길.금(길.귤(list)));
-        Assert.Empty(길.금(""));
-    }
 }

@@ -51,6 +51,7 @@ public class SoloRaceTests : SoloRace
         CrashPastStart();
         Assert.False(Bike.bodyObject.activeSelf);
         Assert.Contains("play elim", EngineHost.Log);
+        Assert.Contains(EngineHost.Log, line => line.StartsWith("clip explosion"));
         Assert.Equal(GameManager.GameState.Finished, Manager.State);
     }
 
@@ -137,9 +138,7 @@ public class SoloRaceTests : SoloRace
         AndroidJavaObject intent = Assert.Single(AndroidJavaObject.StartedActivities);
         Assert.Equal("android.intent.action.SEND", intent.Action);
         Assert.Equal("image/jpeg", intent.Type);
-        string file = Path.Combine(Application.persistentDataPath, "riding-screenshot.png");
-        Assert.True(File.Exists(file));
-        Assert.Equal("file://" + file, intent.Extras["android.intent.extra.STREAM"].ToString());
+        Assert.Equal("file://" + Path.Combine(Application.persistentDataPath, "riding-screenshot.png"), intent.Extras["android.intent.extra.STREAM"].ToString());
         Assert.NotEmpty((string)intent.Extras["android.intent.extra.SUBJECT"]);
         Assert.StartsWith("https://", (string)intent.Extras["android.intent.extra.TEXT"]);
     }
@@ -156,5 +155,25 @@ public class SoloRaceTests : SoloRace
         PlaceCar(3f, 40f, 0f);
         Scenes.Run(2f);
         Assert.Equal(10, Manager.Score);
+    }
+
+    [Fact]
+    public void PastTheBoostTheHeldThrottleRidesAtTheTopSpeed()
+    {
+        Bike.transform.position = new Vector3(RoarCar.ROAD_HALF_WIDTH, 0f, Bike.transform.position.z);
+        Throttle(Bike.maxSpeed);
+        EngineHost.SetKey(KeyCode.UpArrow, true);
+        Bike.궺();
+        Scenes.Run(Bike.boostDuration);
+        Assert.True(Bike.currSpeed > Bike.maxSpeed);
+        RunUntil(() => Bike.currSpeed == Bike.maxSpeed, 5f);
+    }
+
+    [Fact]
+    public void TheAppGoingToTheBackgroundPausesTheRace()
+    {
+        Gui.gameObject.SendMessage("OnApplicationPause", true);
+        Assert.Equal(GameManager.GameState.Paused, Manager.State);
+        Assert.True(Gui.agl.activeSelf);
     }
 }

@@ -150,6 +150,13 @@ public static class Multiplayer
 		Multiplayer.opponentReady = false;
 		Multiplayer.opponentTime = 0f;
 		Multiplayer.opponentScore = 0;
+	}
+
+	/// <summary>
+	/// A new race's scene has started: a rematch asked for the last race is spent.
+	/// </summary>
+	public static void OnRaceLoaded()
+	{
 		Multiplayer.rematchAsked = false;
 		Multiplayer.opponentRematchAsked = false;
 	}

@@ -7,9 +7,6 @@ public static class 귐
 	/// </summary>
 	public static int 귤(int value, int count)
 	{
-		if(count <= 0)
-			return 0;
-
 		return ((value % count) + count) % count;
 	}
 }
