@@ -61,7 +61,7 @@ public static class Scenes
         car.AddComponent<CarAI>().speed = speed;
         GameObject trigger = Child(car, "nearMissTrigger");
         trigger.layer = GameManager.INTERACT_LAYER;
-        trigger.AddComponent<Collider>().isTrigger = true;
+        trigger.AddComponent<Collider>();
         return car;
     }
 
@@ -127,7 +127,7 @@ public static class Scenes
         manager.multiplayerUI.transform.position = new Vector3(0f, 0f, FinishZ);
         GameObject line = Child(manager.multiplayerUI, "finishLine");
         line.layer = GameManager.POINT_LAYER;
-        line.AddComponent<Collider>().isTrigger = true;
+        line.AddComponent<Collider>();
 
         Repository();
         CarRepoMultiplayerAI trafficRepository = new GameObject("CarRepoMultiplayerAI").AddComponent<CarRepoMultiplayerAI>();

@@ -7,8 +7,7 @@ namespace UnityEngine.Advertisements
     public enum ShowResult
     {
         Failed,
-        Skipped,
-        Finished
+        Finished = 2
     }
 
     public class ShowOptions

@@ -4,22 +4,18 @@ using UnityEngine;
 public class UIWidget : MonoBehaviour
 {
     [SerializeField]
-    private Color mColor = Color.white;
-    [SerializeField]
     private int mWidth = 100;
     [SerializeField]
     private int mHeight = 100;
 
     public Color color
     {
-        get { return mColor; }
-        set { mColor = value; }
+        set { }
     }
 
     public float alpha
     {
-        get { return mColor.a; }
-        set { mColor.a = value; }
+        set { }
     }
 
     public int width
@@ -31,7 +27,6 @@ public class UIWidget : MonoBehaviour
     public int height
     {
         get { return mHeight; }
-        set { mHeight = value; }
     }
 }
 
@@ -49,37 +44,26 @@ public class UILabel : UIWidget
 
 public class UISprite : UIWidget
 {
-    [SerializeField]
-    private string mSpriteName = "";
-    [SerializeField]
-    private float mFillAmount = 1f;
-
     public string spriteName
     {
-        get { return mSpriteName; }
-        set { mSpriteName = value; }
+        set { }
     }
 
     public float fillAmount
     {
-        get { return mFillAmount; }
-        set { mFillAmount = Mathf.Clamp01(value); }
+        set { }
     }
 }
 
 public class UITweener : MonoBehaviour
 {
-    public bool forward = true;
-
     public void PlayForward()
     {
-        forward = true;
         enabled = true;
     }
 
     public void PlayReverse()
     {
-        forward = false;
         enabled = true;
     }
 }
@@ -91,6 +75,5 @@ public static class NGUITools
     public static Vector2 screenSize
     {
         get { return size; }
-        set { size = value; }
     }
 }

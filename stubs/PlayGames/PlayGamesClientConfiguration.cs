@@ -7,25 +7,20 @@ namespace GooglePlayGames.BasicApi
 
     public enum DataSource
     {
-        ReadCacheOrNetwork,
-        ReadNetworkOnly
+        ReadNetworkOnly = 1
     }
 
     public class PlayGamesClientConfiguration
     {
-        private PlayGamesClientConfiguration(bool savedGamesEnabled, InvitationReceivedDelegate invitationDelegate)
+        private PlayGamesClientConfiguration(InvitationReceivedDelegate invitationDelegate)
         {
-            SavedGamesEnabled = savedGamesEnabled;
             InvitationDelegate = invitationDelegate;
         }
-
-        public bool SavedGamesEnabled { get; private set; }
 
         public InvitationReceivedDelegate InvitationDelegate { get; private set; }
 
         public class Builder
         {
-            private bool savedGamesEnabled;
             private InvitationReceivedDelegate invitationDelegate;
 
             public Builder()
@@ -34,7 +29,6 @@ namespace GooglePlayGames.BasicApi
 
             public Builder EnableSavedGames()
             {
-                savedGamesEnabled = true;
                 return this;
             }
 
@@ -46,7 +40,7 @@ namespace GooglePlayGames.BasicApi
 
             public PlayGamesClientConfiguration Build()
             {
-                return new PlayGamesClientConfiguration(savedGamesEnabled, invitationDelegate);
+                return new PlayGamesClientConfiguration(invitationDelegate);
             }
         }
     }

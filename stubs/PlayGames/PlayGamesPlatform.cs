@@ -16,12 +16,10 @@ namespace GooglePlayGames
 
         private PlayGamesPlatform(PlayGamesClientConfiguration configuration)
         {
-            Configuration = configuration;
             DisplayName = "Player One";
             RealTimeClient = new RealTimeMultiplayerClient(configuration);
             SavedGameClient = new SavedGameClient(IsAuthenticated);
             AchievementProgress = new Dictionary<string, double>();
-            AchievementSteps = new Dictionary<string, int>();
             Scores = new Dictionary<string, List<long>>();
         }
 
@@ -39,11 +37,9 @@ namespace GooglePlayGames
             }
         }
 
-        public PlayGamesClientConfiguration Configuration { get; private set; }
+        public string DisplayName { get; private set; }
 
-        public string DisplayName { get; set; }
-
-        public bool SignedInBefore { get; set; }
+        public bool SignedInBefore { get; private set; }
 
         public RealTimeMultiplayerClient RealTimeClient { get; private set; }
 
@@ -60,8 +56,6 @@ namespace GooglePlayGames
         }
 
         public Dictionary<string, double> AchievementProgress { get; private set; }
-
-        public Dictionary<string, int> AchievementSteps { get; private set; }
 
         public Dictionary<string, List<long>> Scores { get; private set; }
 
@@ -111,9 +105,6 @@ namespace GooglePlayGames
 
         public void IncrementAchievement(string id, int steps, Action<bool> callback)
         {
-            int kept;
-            AchievementSteps.TryGetValue(id, out kept);
-            AchievementSteps[id] = kept + steps;
             Reply(callback, true);
         }
 

@@ -6,16 +6,10 @@ namespace GooglePlayGames.BasicApi.Multiplayer
 {
     public class SentMessage
     {
-        public SentMessage(bool reliable, string targetId, byte[] data)
+        public SentMessage(byte[] data)
         {
-            Reliable = reliable;
-            TargetId = targetId;
             Data = data;
         }
-
-        public bool Reliable { get; private set; }
-
-        public string TargetId { get; private set; }
 
         public byte[] Data { get; private set; }
     }
@@ -37,8 +31,6 @@ namespace GooglePlayGames.BasicApi.Multiplayer
 
         public RealTimeMultiplayerListener Listener { get; private set; }
 
-        public uint? LastVariant { get; private set; }
-
         public string LastAcceptedInvitationId { get; private set; }
 
         public bool InboxOpened { get; set; }
@@ -48,13 +40,11 @@ namespace GooglePlayGames.BasicApi.Multiplayer
         public void CreateQuickGame(uint minOpponents, uint maxOpponents, uint variant, RealTimeMultiplayerListener listener)
         {
             Listener = listener;
-            LastVariant = variant;
         }
 
         public void CreateWithInvitationScreen(uint minOpponents, uint maxOpponents, uint variant, RealTimeMultiplayerListener listener)
         {
             Listener = listener;
-            LastVariant = variant;
         }
 
         public void AcceptInvitation(string invitationId, RealTimeMultiplayerListener listener)
@@ -83,12 +73,12 @@ namespace GooglePlayGames.BasicApi.Multiplayer
 
         public void SendMessageToAll(bool reliable, byte[] data)
         {
-            Sent.Add(new SentMessage(reliable, null, Copy(data)));
+            Sent.Add(new SentMessage(Copy(data)));
         }
 
         public void SendMessage(bool reliable, string participantId, byte[] data)
         {
-            Sent.Add(new SentMessage(reliable, participantId, Copy(data)));
+            Sent.Add(new SentMessage(Copy(data)));
         }
 
         public List<Participant> GetConnectedParticipants()

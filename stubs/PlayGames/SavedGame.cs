@@ -6,35 +6,26 @@ namespace GooglePlayGames.BasicApi.SavedGame
 {
     public enum ConflictResolutionStrategy
     {
-        UseLongestPlaytime,
-        UseOriginal,
-        UseUnmerged
+        UseUnmerged = 2
     }
 
     public enum SavedGameRequestStatus
     {
         Success = 1,
         TimeoutError = -1,
-        InternalError = -2,
         AuthenticationError = -3,
         BadInputError = -4
     }
 
     public enum SelectUIStatus
     {
-        SavedGameSelected = 1,
-        UserClosedUI = 2,
-        InternalError = -1,
-        TimeoutError = -2,
-        AuthenticationError = -3,
-        BadInputError = -4
+        SavedGameSelected = 1
     }
 
     public interface ISavedGameMetadata
     {
         bool IsOpen { get; }
         string Filename { get; }
-        string Description { get; }
     }
 
     public interface ISavedGameClient

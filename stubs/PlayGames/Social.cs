@@ -22,12 +22,8 @@ namespace UnityEngine
 
         public static void ReportProgress(string achievementID, double progress, Action<bool> callback)
         {
-            if (Active == null)
+            if (Inactive(callback))
             {
-                if (callback != null)
-                {
-                    callback(false);
-                }
                 return;
             }
             Active.ReportProgress(achievementID, progress, callback);
@@ -35,12 +31,8 @@ namespace UnityEngine
 
         public static void ReportScore(long score, string board, Action<bool> callback)
         {
-            if (Active == null)
+            if (Inactive(callback))
             {
-                if (callback != null)
-                {
-                    callback(false);
-                }
                 return;
             }
             Active.ReportScore(score, board, callback);
@@ -60,6 +52,19 @@ namespace UnityEngine
             {
                 Active.ShowAchievementsUI();
             }
+        }
+
+        private static bool Inactive(Action<bool> callback)
+        {
+            if (Active != null)
+            {
+                return false;
+            }
+            if (callback != null)
+            {
+                callback(false);
+            }
+            return true;
         }
     }
 }

@@ -121,7 +121,6 @@ namespace UnityEngine
         }
 
         public override int GetHashCode() => RuntimeHelpers.GetHashCode(this);
-        public override string ToString() => name + " (" + GetType().FullName + ")";
     }
 
     public sealed class GameObject : Object
@@ -132,11 +131,6 @@ namespace UnityEngine
         private readonly Transform ownTransform;
 
         public int layer;
-
-        public GameObject()
-            : this("New Game Object")
-        {
-        }
 
         public GameObject(string name)
         {
@@ -238,12 +232,6 @@ namespace UnityEngine
             return null;
         }
 
-        public T GetComponentInChildren<T>()
-        {
-            T[] found = GetComponentsInChildren<T>(false);
-            return found.Length > 0 ? found[0] : default(T);
-        }
-
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
 
         public T[] GetComponentsInChildren<T>(bool includeInactive)
@@ -272,7 +260,6 @@ namespace UnityEngine
             }
         }
 
-        public void SendMessage(string methodName) => Send(methodName, false, null);
         public void SendMessage(string methodName, object value) => Send(methodName, true, value);
 
         private void Send(string methodName, bool hasValue, object value)
@@ -288,18 +275,6 @@ namespace UnityEngine
                     World.SendTo(c, methodName, hasValue, value);
                 }
             }
-        }
-
-        public static GameObject Find(string name)
-        {
-            foreach (GameObject go in World.objects.ToArray())
-            {
-                if (!go.isPrefab && !go.isDestroyed && go.activeInHierarchy && go.name == name)
-                {
-                    return go;
-                }
-            }
-            return null;
         }
     }
 
@@ -329,11 +304,7 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => owner.GetComponent<T>();
-        public Component GetComponent(Type type) => owner.GetComponent(type);
-        public T GetComponentInChildren<T>() => owner.GetComponentInChildren<T>();
         public T[] GetComponentsInChildren<T>() => owner.GetComponentsInChildren<T>();
-        public void SendMessage(string methodName) => owner.SendMessage(methodName);
-        public void SendMessage(string methodName, object value) => owner.SendMessage(methodName, value);
     }
 
     public class Behaviour : Component
@@ -371,17 +342,6 @@ namespace UnityEngine
             if (routine != null && routine.owner == this)
             {
                 World.Stop(routine);
-            }
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine co in World.coroutines.ToArray())
-            {
-                if (co.owner == this && co.routine == routine)
-                {
-                    World.Stop(co);
-                }
             }
         }
 
@@ -465,20 +425,12 @@ namespace UnityEngine
             set { localRotation = parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * value; }
         }
 
-        public Vector3 eulerAngles
-        {
-            get { return rotation.eulerAngles; }
-            set { rotation = Quaternion.Euler(value); }
-        }
-
         public Vector3 localEulerAngles
         {
-            get { return localRotation.eulerAngles; }
             set { localRotation = Quaternion.Euler(value); }
         }
 
         internal Vector3 lossyScale => parentTransform == null ? localScale : Vector3.Scale(parentTransform.lossyScale, localScale);
-        public Vector3 forward => rotation * Vector3.forward;
 
         public Vector3 TransformPoint(Vector3 point)
         {

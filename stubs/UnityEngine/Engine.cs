@@ -40,12 +40,8 @@ namespace UnityEngine
     public enum KeyCode
     {
         None = 0,
-        Backspace = 8,
-        Tab = 9,
-        Return = 13,
         Escape = 27,
-        Space = 32,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+        H = 104,
         UpArrow = 273,
         DownArrow = 274,
         RightArrow = 275,
@@ -240,9 +236,6 @@ namespace UnityEngine
 
     public class AudioSource : Behaviour
     {
-        public AudioClip clip;
-        public float volume = 1f;
-
         public void Play() => EngineHost.Log.Add("play " + gameObject.name);
 
         public static void PlayClipAtPoint(AudioClip clip, Vector3 position) => EngineHost.Log.Add("clip " + (clip == null ? "null" : clip.name) + " at " + position);
@@ -255,17 +248,17 @@ namespace UnityEngine
 
     public class Rigidbody : Component
     {
-        public Vector3 force;
-        public Vector3 torque;
+        public void AddForce(Vector3 f)
+        {
+        }
 
-        public void AddForce(Vector3 f) => force += f;
-        public void AddTorque(Vector3 t) => torque += t;
-        public void AddTorque(float x, float y, float z) => torque += new Vector3(x, y, z);
+        public void AddTorque(float x, float y, float z)
+        {
+        }
     }
 
     public class Collider : Component
     {
-        public bool isTrigger;
     }
 
     public class Collision

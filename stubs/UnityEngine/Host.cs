@@ -13,7 +13,6 @@ namespace UnityEngine
 
         public static string DataPath
         {
-            get { return Application.persistentDataPath; }
             set
             {
                 string path = string.IsNullOrEmpty(value) ? "" : Path.GetFullPath(value);
@@ -54,15 +53,6 @@ namespace UnityEngine
         public static void LoadScene(string name) => World.SwitchScene(name);
 
         public static void Step() => World.Step();
-
-        public static void Run(float seconds)
-        {
-            int frames = (int)Math.Round(seconds * 60.0);
-            for (int i = 0; i < frames; i++)
-            {
-                World.Step();
-            }
-        }
 
         public static void SetKey(KeyCode key, bool held) => Input.SetKey(key, held);
 

@@ -91,13 +91,7 @@ namespace UnityEngine
                 t.gameObject.isPrefab = true;
                 foreach (Component c in t.gameObject.components)
                 {
-                    MonoBehaviour b = c as MonoBehaviour;
-                    if (b != null)
-                    {
-                        behaviours.Remove(b);
-                        deferred.Remove(b);
-                        StopAll(b);
-                    }
+                    Unregister(c);
                 }
             }
         }
@@ -343,6 +337,11 @@ namespace UnityEngine
         private static void Forget(Component c)
         {
             c.isDestroyed = true;
+            Unregister(c);
+        }
+
+        private static void Unregister(Component c)
+        {
             MonoBehaviour b = c as MonoBehaviour;
             if (b != null)
             {
