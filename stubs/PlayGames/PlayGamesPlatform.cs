@@ -13,6 +13,7 @@ namespace GooglePlayGames
         private static PlayGamesPlatform instance;
 
         private bool authenticated;
+        private bool signedInBefore;
 
         private PlayGamesPlatform(PlayGamesClientConfiguration configuration)
         {
@@ -38,8 +39,6 @@ namespace GooglePlayGames
         }
 
         public string DisplayName { get; private set; }
-
-        public bool SignedInBefore { get; private set; }
 
         public RealTimeMultiplayerClient RealTimeClient { get; private set; }
 
@@ -79,9 +78,9 @@ namespace GooglePlayGames
             if (!silent)
             {
                 authenticated = true;
-                SignedInBefore = true;
+                signedInBefore = true;
             }
-            else if (SignedInBefore)
+            else if (signedInBefore)
             {
                 authenticated = true;
             }

@@ -260,9 +260,7 @@ namespace UnityEngine
             }
         }
 
-        public void SendMessage(string methodName, object value) => Send(methodName, true, value);
-
-        private void Send(string methodName, bool hasValue, object value)
+        public void SendMessage(string methodName, object value)
         {
             if (isDestroyed || isPrefab || !activeInHierarchy)
             {
@@ -272,7 +270,7 @@ namespace UnityEngine
             {
                 if (!c.isDestroyed)
                 {
-                    World.SendTo(c, methodName, hasValue, value);
+                    World.SendTo(c, methodName, value);
                 }
             }
         }

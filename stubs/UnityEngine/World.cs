@@ -148,7 +148,7 @@ namespace UnityEngine
 
         private static bool Accepts(Type type, object value) => value == null ? !type.IsValueType || Nullable.GetUnderlyingType(type) != null : type.IsInstanceOfType(value);
 
-        internal static void SendTo(Component c, string name, bool hasValue, object value)
+        internal static void SendTo(Component c, string name, object value)
         {
             if (!(c is MonoBehaviour))
             {
@@ -164,13 +164,12 @@ namespace UnityEngine
                         continue;
                     }
                     ParameterInfo[] ps = m.GetParameters();
-                    bool fits = ps.Length == 0 || (ps.Length == 1 && Accepts(ps[0].ParameterType, value));
-                    if (fits && ps.Length == (hasValue ? 1 : 0))
+                    if (ps.Length == 1 && Accepts(ps[0].ParameterType, value))
                     {
-                        Invoke(m, c, ps.Length == 0 ? null : new object[] { value });
+                        Invoke(m, c, new object[] { value });
                         return;
                     }
-                    if (fits && fallback == null)
+                    if (ps.Length == 0 && fallback == null)
                     {
                         fallback = m;
                     }
@@ -178,7 +177,7 @@ namespace UnityEngine
             }
             if (fallback != null)
             {
-                Invoke(fallback, c, fallback.GetParameters().Length == 0 ? null : new object[] { value });
+                Invoke(fallback, c, null);
             }
         }
 
