@@ -811,6 +811,7 @@ public class GuiInGame : MonoBehaviour {
 			if (IsRewardedVideoReady()) {
 				ShowRewardedVideo ();
 			} else {
+				GameManager.Instance.OnAppResume();
 				GameManager.Instance.EndRace();
 			}
 		}
@@ -1187,7 +1188,7 @@ public class GuiInGame : MonoBehaviour {
 		intent.Call<AndroidJavaObject> ("putExtra", intentObject.GetStatic<string> ("EXTRA_STREAM"), uri);
 		intent.Call<AndroidJavaObject> ("putExtra", intentObject.GetStatic<string> ("EXTRA_SUBJECT"), "Riding in Traffic Online");
 		intent.Call<AndroidJavaObject> ("putExtra", intentObject.GetStatic<string> ("EXTRA_TEXT"), "https://play.google.com/store/apps/details?id=com.calralio.riding");
-		intent.Call<AndroidJavaObject> ("setType", "image/jpeg");
+		intent.Call<AndroidJavaObject> ("setType", "image/png");
 		AndroidJavaClass unity = new AndroidJavaClass ("com.unity3d.player.UnityPlayer");
 		AndroidJavaObject currentActivity = unity.GetStatic<AndroidJavaObject> ("currentActivity");
 		currentActivity.Call ("startActivity", intent);

@@ -15,9 +15,9 @@ public class MeshCombiner : MonoBehaviour
         for (int i = 0; i < meshFilters.Length; i++)
         {
             combine[i].mesh = meshFilters[i].sharedMesh;
-            // Local transforms are used, so only direct children land in the right place; deeper
-            // descendants lose their parents' offsets.
-            combine[i].transform = Matrix4x4.TRS(meshFilters[i].transform.localPosition, meshFilters[i].transform.localRotation, meshFilters[i].transform.localScale);
+            // Each mesh is brought from its own space into this object's, so nested meshes keep their
+            // parents' offsets and this object's own mesh stays where it is.
+            combine[i].transform = transform.worldToLocalMatrix * meshFilters[i].transform.localToWorldMatrix;
             // Source objects are hidden so they are not drawn twice; if this object is one of them
             // it is reactivated below.
             meshFilters[i].gameObject.SetActive(false);

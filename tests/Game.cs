@@ -107,8 +107,9 @@ public abstract class Game : IDisposable
     protected static void OpenRoom(bool localIsHost)
     {
         Multiplayer.Room().CreateQuickGame(GameManager.GetRoadCode("road1"));
-        Platform.RealTimeClient.SetRoom(new Participant(localIsHost ? "p_1" : "p_2", "Me"),
-            new Participant(localIsHost ? "p_2" : "p_1", "Rival"));
+        // The host has the lowest id in ordinal order, as on every device: "p_B" before "p_a".
+        Platform.RealTimeClient.SetRoom(new Participant(localIsHost ? "p_B" : "p_a", "Me"),
+            new Participant(localIsHost ? "p_a" : "p_B", "Rival"));
         Platform.RealTimeClient.ConnectRoom(true);
     }
 

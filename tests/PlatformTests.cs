@@ -15,8 +15,8 @@ public class PlatformTests : Game
         int left = 0;
         PlayerLeftHandler count = player => left++;
         Multiplayer.Room().PlayerLeft += count;
-        Platform.RealTimeClient.PeersDisconnected("p_2");
-        Platform.RealTimeClient.PeerLeft("p_2");
+        Platform.RealTimeClient.PeersDisconnected("p_a");
+        Platform.RealTimeClient.PeerLeft("p_a");
         Multiplayer.Room().PlayerLeft -= count;
         Assert.Equal(1, left);
         Assert.Null(Multiplayer.RemotePlayer());

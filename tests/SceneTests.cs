@@ -19,8 +19,10 @@ public class SceneTests : Game
     public void TheSceneryIsOneMeshOfItsTreesInPlaceAndTheTreesAreHidden()
     {
         Race(GameManager.RaceMode.Single);
-        Scenes.Frame();
         MeshCombiner scenery = Object.FindObjectOfType<MeshCombiner>();
+        // A tree nested under another keeps its place.
+        scenery.transform.GetChild(2).SetParent(scenery.transform.GetChild(1), true);
+        Scenes.Frame();
         Mesh mesh = scenery.GetComponent<MeshFilter>().mesh;
         Assert.Equal(9, mesh.vertexCount);
         Assert.Equal(new Vector3(8f, 2f, 100f), mesh.vertices[8]);

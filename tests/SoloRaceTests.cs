@@ -81,6 +81,18 @@ public class SoloRaceTests : SoloRace
     }
 
     [Fact]
+    public void AVideoGoneByTheWatchTapEndsTheRaceUnpaused()
+    {
+        Chartboost.LoadRewardedVideo(CBLocation.GameOver);
+        CrashPastStart();
+        Chartboost.Reset();
+        Touch(Gui.aih);
+        Assert.Equal(GameManager.GameState.Finished, Manager.State);
+        Assert.Equal(1f, Time.timeScale);
+        Assert.False(Manager.IsAppPaused);
+    }
+
+    [Fact]
     public void PauseShowsTheBannerAndRestartAsksFirst()
     {
         Touch(Gui.aha);
@@ -137,7 +149,7 @@ public class SoloRaceTests : SoloRace
         Scenes.Frame();
         AndroidJavaObject intent = Assert.Single(AndroidJavaObject.StartedActivities);
         Assert.Equal("android.intent.action.SEND", intent.Action);
-        Assert.Equal("image/jpeg", intent.Type);
+        Assert.Equal("image/png", intent.Type);
         Assert.Equal("file://" + Path.Combine(Application.persistentDataPath, "riding-screenshot.png"), intent.Extras["android.intent.extra.STREAM"].ToString());
         Assert.NotEmpty((string)intent.Extras["android.intent.extra.SUBJECT"]);
         Assert.StartsWith("https://", (string)intent.Extras["android.intent.extra.TEXT"]);

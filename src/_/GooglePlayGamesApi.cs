@@ -277,14 +277,14 @@ public class GooglePlayGamesApi : NetworkPlatform, GooglePlayGames.BasicApi.Mult
 	}
 	/// <summary>
 	/// Second half of a save: writes the bytes into the slot opened by SaveGame and stamps it with
-	/// the local time.
+	/// the time in UTC.
 	/// </summary>
 	void CommitSave(GooglePlayGames.BasicApi.SavedGame.ISavedGameMetadata metadata, byte[] data)
 	{
 		GooglePlayGames.BasicApi.SavedGame.ISavedGameClient _savedGame = ((GooglePlayGames.PlayGamesPlatform)UnityEngine.Social.Active).SavedGame;
 		GooglePlayGames.BasicApi.SavedGame.SavedGameMetadataUpdate _update 
 			= new GooglePlayGames.BasicApi.SavedGame.SavedGameMetadataUpdate.Builder()
-			.WithUpdatedDescription("Saved game at " + System.DateTime.Now.ToString("u"))
+			.WithUpdatedDescription("Saved game at " + System.DateTime.UtcNow.ToString("u"))
 			.Build();
 		_savedGame.CommitUpdate(metadata , _update, data, this.OnGameSaved);
 	}

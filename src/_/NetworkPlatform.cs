@@ -331,9 +331,9 @@ public abstract class NetworkPlatform
 		{
 			_players.Add(tmp.Id);
 		}
-		// Ordinal-insensitive default sort; every peer sorts the same ids, so all sides agree on
-		// the host without exchanging messages.
-		_players.Sort();
+		// Ordinal sort, the same on every device whatever its locale; every peer sorts the same ids,
+		// so all sides agree on the host without exchanging messages.
+		_players.Sort(string.CompareOrdinal);
 		return _players;
 	}
 

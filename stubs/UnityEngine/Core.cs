@@ -442,6 +442,10 @@ namespace UnityEngine
             return Vector3.Unscale(Quaternion.Inverse(localRotation) * (p - localPosition), localScale);
         }
 
+        public Matrix4x4 localToWorldMatrix => Matrix4x4.Of(TransformPoint);
+
+        public Matrix4x4 worldToLocalMatrix => Matrix4x4.Of(InverseTransformPoint);
+
         public void Rotate(float xAngle, float yAngle, float zAngle) => localRotation = localRotation * Quaternion.Euler(xAngle, yAngle, zAngle);
 
         public void SetParent(Transform newParent, bool worldPositionStays)

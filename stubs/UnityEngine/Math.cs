@@ -88,23 +88,6 @@ namespace UnityEngine
 
         internal static Quaternion Inverse(Quaternion q) => new Quaternion(-q.x, -q.y, -q.z, q.w);
 
-        // Rotation matrix entry (row, column) of this unit quaternion.
-        internal float M(int row, int col)
-        {
-            switch (row * 3 + col)
-            {
-                case 0: return 1f - 2f * (y * y + z * z);
-                case 1: return 2f * (x * y - w * z);
-                case 2: return 2f * (x * z + w * y);
-                case 3: return 2f * (x * y + w * z);
-                case 4: return 1f - 2f * (x * x + z * z);
-                case 5: return 2f * (y * z - w * x);
-                case 6: return 2f * (x * z - w * y);
-                case 7: return 2f * (y * z + w * x);
-                default: return 1f - 2f * (x * x + y * y);
-            }
-        }
-
         public static Quaternion operator *(Quaternion a, Quaternion b)
         {
             return new Quaternion(
@@ -129,24 +112,22 @@ namespace UnityEngine
         public float m20, m21, m22, m23;
         public float m30, m31, m32, m33;
 
-        public static Matrix4x4 TRS(Vector3 pos, Quaternion rot, Vector3 scale)
+        // The matrix of an affine map, read off from where it sends the origin and the three axes.
+        internal static Matrix4x4 Of(Func<Vector3, Vector3> point)
         {
+            Vector3 o = point(Vector3.zero);
+            Vector3 x = point(new Vector3(1f, 0f, 0f)) - o;
+            Vector3 y = point(new Vector3(0f, 1f, 0f)) - o;
+            Vector3 z = point(new Vector3(0f, 0f, 1f)) - o;
             Matrix4x4 m = new Matrix4x4();
-            m.m00 = rot.M(0, 0) * scale.x;
-            m.m01 = rot.M(0, 1) * scale.y;
-            m.m02 = rot.M(0, 2) * scale.z;
-            m.m03 = pos.x;
-            m.m10 = rot.M(1, 0) * scale.x;
-            m.m11 = rot.M(1, 1) * scale.y;
-            m.m12 = rot.M(1, 2) * scale.z;
-            m.m13 = pos.y;
-            m.m20 = rot.M(2, 0) * scale.x;
-            m.m21 = rot.M(2, 1) * scale.y;
-            m.m22 = rot.M(2, 2) * scale.z;
-            m.m23 = pos.z;
+            m.m00 = x.x; m.m01 = y.x; m.m02 = z.x; m.m03 = o.x;
+            m.m10 = x.y; m.m11 = y.y; m.m12 = z.y; m.m13 = o.y;
+            m.m20 = x.z; m.m21 = y.z; m.m22 = z.z; m.m23 = o.z;
             m.m33 = 1f;
             return m;
         }
+
+        public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b) => Of(p => a.MultiplyPoint3x4(b.MultiplyPoint3x4(p)));
 
         public Vector3 MultiplyPoint3x4(Vector3 p)
         {
