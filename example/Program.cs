@@ -254,9 +254,9 @@ public static class Program
         method.Invoke(component, null);
     }
 
-    static void Deliver(귿 packet, byte target)
+    static void Deliver(IPacket packet, byte target)
     {
-        PlayGamesPlatform.Instance.RealTimeClient.Deliver(true, _opponentId, 귦.귤(packet, target));
+        PlayGamesPlatform.Instance.RealTimeClient.Deliver(true, _opponentId, PacketCodec.Encode(packet, target));
     }
 
     static void Opponent(string[] words)

@@ -118,9 +118,9 @@ public abstract class Game : IDisposable
         get { return Multiplayer.RemotePlayer().Id; }
     }
 
-    protected static void FromOpponent(귿 packet, byte target = 255)
+    protected static void FromOpponent(IPacket packet, byte target = 255)
     {
-        Platform.RealTimeClient.Deliver(true, OpponentId, 귦.귤(packet, target));
+        Platform.RealTimeClient.Deliver(true, OpponentId, PacketCodec.Encode(packet, target));
     }
 }
 

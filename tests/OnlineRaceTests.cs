@@ -8,13 +8,13 @@ using Xunit;
 public class OnlineRaceTests : Game
 {
     // What this side sent to the other side's Multiplayer (target 255).
-    static List<귿> SentPackets()
+    static List<IPacket> SentPackets()
     {
-        List<귿> packets = new List<귿>();
+        List<IPacket> packets = new List<IPacket>();
         foreach (SentMessage message in Platform.RealTimeClient.Sent)
         {
             byte who = 0;
-            귿 packet = 귦.귤(message.Data, ref who);
+            IPacket packet = PacketCodec.Decode(message.Data, ref who);
             if (who == 255)
             {
                 packets.Add(packet);
@@ -235,7 +235,7 @@ public class OnlineRaceTests : Game
     public void AnUnknownPacketOrAShortOneIsDropped()
     {
         OpenRoom(true);
-        byte[] ready = 귦.귤(Ready("moto3"), 255);
+        byte[] ready = PacketCodec.Encode(Ready("moto3"), 255);
         Platform.RealTimeClient.Deliver(true, OpponentId, ready.Take(ready.Length - 1).ToArray());
         Platform.RealTimeClient.Deliver(true, OpponentId, new byte[] { 6, 255, 0, 0, 0, 0 });
         Assert.False(Multiplayer.IsOpponentReady());

@@ -146,17 +146,17 @@ public class GooglePlayGamesApi : NetworkPlatform, GooglePlayGames.BasicApi.Mult
 		GooglePlayGames.PlayGamesPlatform.Instance.RealTime.CreateWithInvitationScreen(1, 1, variant, this);
 	}
 
-	public override void SendToAll (bool reliable, 귿 data, byte who)
+	public override void SendToAll (bool reliable, IPacket data, byte who)
 	{
 		// The second byte written into the buffer is the routing target read back on receive: 255
 		// for the platform handler, 0 for every view, any other value for one view id.
-		byte[] _buffer = 귦.귤(data, who);
+		byte[] _buffer = PacketCodec.Encode(data, who);
 		GooglePlayGames.PlayGamesPlatform.Instance.RealTime.SendMessageToAll(reliable, _buffer);
 	}
 
-	public override void SendTo (bool reliable, string who, 귿 data, byte packetType)
+	public override void SendTo (bool reliable, string who, IPacket data, byte target)
 	{
-		byte[] _buffer = 귦.귤(data, packetType);
+		byte[] _buffer = PacketCodec.Encode(data, target);
 		GooglePlayGames.PlayGamesPlatform.Instance.RealTime.SendMessage(reliable, who, _buffer);
 	}
 			
@@ -250,7 +250,7 @@ public class GooglePlayGamesApi : NetworkPlatform, GooglePlayGames.BasicApi.Mult
 	{
 		byte _who = 0;
 		// Undecodable packets yield null and are dropped with no event.
-		귿 _data = 귦.귤(data, ref _who);
+		IPacket _data = PacketCodec.Decode(data, ref _who);
 		if(null == _data)
 		{
 			return;

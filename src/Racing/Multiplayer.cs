@@ -176,7 +176,7 @@ public static class Multiplayer
 		Multiplayer.joinState = state;
 	}
 
-	static void OnMessageReceived(bool reliable, string senderId, 귿 data)
+	static void OnMessageReceived(bool reliable, string senderId, IPacket data)
 	{
 		if(data is BlackMarblePacket)
 		{

@@ -28,13 +28,13 @@ public abstract class NetworkPlatform
 	private Dictionary<byte, RtmView> viewsById;				// id => view
 
 	// 이벤트
-	private 귀 roomSetupProgress;
+	private RoomSetupProgressHandler roomSetupProgress;
 	private ConnectionHandler roomConnected;
 	private RoomEventHandler leftRoom;
 	private MessageHandler peersConnected;
 	private MessageHandler peersDisconnected;
 	private PlayerLeftHandler playerLeft;
-	private 귱 messageReceived;
+	private MessageReceivedHandler messageReceived;
 	private RoomEventHandler gameLoaded;
 	private RoomEventHandler gameSaved;
 	private RoomEventHandler savedGameFailed;
@@ -56,8 +56,8 @@ public abstract class NetworkPlatform
 	public abstract void LeaveRoom();
 	public abstract void CreateQuickGame(uint variant);
 	public abstract void CreateWithInvitationScreen(uint variant);
-	public abstract void SendToAll(bool reliable, 귿 data, byte who);
-	public abstract void SendTo(bool reliable, string who, 귿 data, byte packetType);
+	public abstract void SendToAll(bool reliable, IPacket data, byte who);
+	public abstract void SendTo(bool reliable, string who, IPacket data, byte target);
 
 	// 플랫폼 저장공간 연동
 	public abstract void SaveGame();
@@ -77,7 +77,7 @@ public abstract class NetworkPlatform
 #endregion
 #region 이벤트
 	// 룸 준비 진행상황
-	public event 귀 RoomSetupProgress {
+	public event RoomSetupProgressHandler RoomSetupProgress {
 		// Synchronized accessors lock the whole instance so handlers can be added or removed from
 		// other threads without lost updates.
 		[MethodImpl(MethodImplOptions.Synchronized)]
@@ -151,7 +151,7 @@ public abstract class NetworkPlatform
 	}
 
 	// 메시지 수신
-	public event 귱 MessageReceived {
+	public event MessageReceivedHandler MessageReceived {
 		[MethodImpl(MethodImplOptions.Synchronized)]
 		add {
 			this.messageReceived += value;
@@ -257,7 +257,7 @@ public abstract class NetworkPlatform
 			this.playerLeft(player);
 	}
 
-	protected void RaiseMessageReceived(bool reliable, string senderId, 귿 data)
+	protected void RaiseMessageReceived(bool reliable, string senderId, IPacket data)
 	{
 		if(null != this.messageReceived)
 			this.messageReceived(reliable, senderId, data);
@@ -353,7 +353,7 @@ public abstract class NetworkPlatform
 		}
 	}
 
-	protected void DispatchToViews(byte viewId, bool reliable, string senderId, 귿 data)
+	protected void DispatchToViews(byte viewId, bool reliable, string senderId, IPacket data)
 	{
 		// View id 0 broadcasts to every registered view.
 		if(0 == viewId)

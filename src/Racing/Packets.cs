@@ -5,7 +5,7 @@ namespace Racing
 // 플레이어 정보교환
 
 // 로비 합류
-public struct LobbyJoinPacket : 귿
+public struct LobbyJoinPacket : IPacket
 {
 	/// <summary>
 	/// Packet type ids 1 to 5 must stay unique across all packet structs.
@@ -23,7 +23,7 @@ public struct LobbyJoinPacket : 귿
 	[MarshalAs(UnmanagedType.ByValTStr, SizeConst=12)]
 	public string Text;
 
-	public byte 귤
+	public byte PacketId
 	{
 		get
 		{
@@ -33,14 +33,14 @@ public struct LobbyJoinPacket : 귿
 }
 
 // 룸 참가
-public struct RoomJoinPacket : 귿
+public struct RoomJoinPacket : IPacket
 {
 	public const byte Id = 2;
 
 	public int Room;
 	public int Extra;
 
-	public byte 귤
+	public byte PacketId
 	{
 		get
 		{
@@ -58,7 +58,7 @@ public struct RoomJoinPacket : 귿
 }
 
 // 위치
-public struct PositionPacket : 귿
+public struct PositionPacket : IPacket
 {
 	public const byte Id = 3;
 
@@ -73,7 +73,7 @@ public struct PositionPacket : 귿
 
 	public int State;
 
-	public byte 귤
+	public byte PacketId
 	{
 		get
 		{
@@ -83,7 +83,7 @@ public struct PositionPacket : 귿
 }
 
 // 채팅
-public struct ChatPacket : 귿
+public struct ChatPacket : IPacket
 {
 	public const byte Id = 4;
 
@@ -93,7 +93,7 @@ public struct ChatPacket : 귿
 	[MarshalAs(UnmanagedType.ByValTStr, SizeConst=16)]
 	public string Message;
 
-	public byte 귤
+	public byte PacketId
 	{
 		get
 		{
@@ -111,7 +111,7 @@ public struct TrafficCarData
 }
 
 // 까망구슬
-public struct BlackMarblePacket : 귿
+public struct BlackMarblePacket : IPacket
 {
 	public const byte Id = 5;
 	public const byte Count = 40;
@@ -130,7 +130,7 @@ public struct BlackMarblePacket : 귿
 		return result;
 	}
 
-	public byte 귤
+	public byte PacketId
 	{
 		get
 		{

@@ -31,7 +31,7 @@ public class RtmView : MonoBehaviour
 	}
 
 	// 이 뷰로 온 메시지
-	public void 귤(bool reliable, string senderId, 귿 data)
+	public void 귤(bool reliable, string senderId, IPacket data)
 	{
 		RtmPlayerSync _sync = this.GetComponent<RtmPlayerSync>();
 		if(null != _sync && data is PositionPacket)

@@ -6,13 +6,13 @@ namespace Racing
 /// <summary>
 /// Packet codec: [packet id][target][the struct as marshalled, with its MarshalAs sizes].
 /// </summary>
-public static class 귦
+public static class PacketCodec
 {
-	public static byte[] 귤(귿 data, byte who)
+	public static byte[] Encode(IPacket data, byte who)
 	{
 		int _size = Marshal.SizeOf(data.GetType());
 		byte[] _buffer = new byte[_size + 2];
-		_buffer[0] = data.귤;
+		_buffer[0] = data.PacketId;
 		_buffer[1] = who;
 
 		IntPtr _ptr = Marshal.AllocHGlobal(_size);
@@ -34,12 +34,12 @@ public static class 귦
 	/// Null for an unknown packet id or a buffer too short for its packet; who is set only for a
 	/// packet that decodes.
 	/// </summary>
-	public static 귿 귤(byte[] data, ref byte who)
+	public static IPacket Decode(byte[] data, ref byte who)
 	{
 		if(null == data || data.Length < 2)
 			return null;
 
-		Type _type = 귦.PacketType(data[0]);
+		Type _type = PacketCodec.PacketType(data[0]);
 		if(null == _type)
 			return null;
 
@@ -52,7 +52,7 @@ public static class 귦
 		{
 			Marshal.Copy(data, 2, _ptr, _size);
 			who = data[1];
-			return (귿)Marshal.PtrToStructure(_ptr, _type);
+			return (IPacket)Marshal.PtrToStructure(_ptr, _type);
 		}
 		finally
 		{
