@@ -76,7 +76,7 @@ public static class Scenes
         CarRepository repository = new GameObject("CarRepository").AddComponent<CarRepository>();
         for (int i = 1; i <= 4; i++)
         {
-            글 entry = new 글();
+            CarEntry entry = new CarEntry();
             entry.귤 = "moto" + i;
             entry.prefab = Prefab(Bike("moto" + i, 170f + 10f * i));
             repository.ace.Add(entry);

@@ -7,7 +7,7 @@ using UnityEngine;
 /// </summary>
 public class CarRepository : MonoBehaviour
 {
-    public List<글> ace = new List<글>();
+    public List<CarEntry> ace = new List<CarEntry>();
 
     private static CarRepository _instance;
 

@@ -25,13 +25,13 @@ public class GarageManager : MonoBehaviour
 
     public void NextCar()
     {
-        carIndex = 귐.귤(carIndex + 1, CarRepository.Instance().ace.Count);
+        carIndex = IndexMath.Wrap(carIndex + 1, CarRepository.Instance().ace.Count);
         ShowCar();
     }
 
     public void PreviousCar()
     {
-        carIndex = 귐.귤(carIndex - 1, CarRepository.Instance().ace.Count);
+        carIndex = IndexMath.Wrap(carIndex - 1, CarRepository.Instance().ace.Count);
         ShowCar();
     }
 
@@ -72,7 +72,7 @@ public class GarageManager : MonoBehaviour
         // If no entry matches, carIndex keeps its default of 0.
         for (int i = 0; i < CarRepository.Instance().ace.Count; i++)
         {
-            글 b = CarRepository.Instance().ace[i];
+            CarEntry b = CarRepository.Instance().ace[i];
             if (b.귤 == GameSettings.SelectedVehicle)
             {
                 carIndex = i;

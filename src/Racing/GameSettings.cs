@@ -356,43 +356,43 @@ namespace Racing
 		{
 			string @string = PlayerPrefs.GetString("1");
 			// Value is read but never applied; version 25 matches what WriteToPrefs stores.
-			int num = 길.귤(@string, 25);
+			int num = PrefsCodec.Parse(@string, 25);
 			string string2 = PlayerPrefs.GetString("3");
-			GameSettings.MusicVolume = 길.귤(string2, 1f);
+			GameSettings.MusicVolume = PrefsCodec.Parse(string2, 1f);
 			string string3 = PlayerPrefs.GetString("4");
-			GameSettings.SoundVolume = 길.귤(string3, 1f);
+			GameSettings.SoundVolume = PrefsCodec.Parse(string3, 1f);
 			string string4 = PlayerPrefs.GetString("6");
-			GameSettings.UnlockedVehicles = 길.금(string4);
+			GameSettings.UnlockedVehicles = PrefsCodec.ParseList(string4);
 			string string5 = PlayerPrefs.GetString("7");
-			GameSettings.OwnedItems = 길.금(string5);
+			GameSettings.OwnedItems = PrefsCodec.ParseList(string5);
 			string string6 = PlayerPrefs.GetString("8");
-			GameSettings.SelectedVehicle = 길.귤(string6, "moto4");
+			GameSettings.SelectedVehicle = PrefsCodec.Parse(string6, "moto4");
 			string string7 = PlayerPrefs.GetString("9");
-			GameSettings.PlayerName = 길.귤(string7, "Player");
+			GameSettings.PlayerName = PrefsCodec.Parse(string7, "Player");
 			string string8 = PlayerPrefs.GetString("5");
-			GameSettings.Coins = 길.귤(string8, 750);
+			GameSettings.Coins = PrefsCodec.Parse(string8, 750);
 			string string9 = PlayerPrefs.GetString("11");
-			GameSettings.Level = 길.귤(string9, 0);
+			GameSettings.Level = PrefsCodec.Parse(string9, 0);
 			string string10 = PlayerPrefs.GetString("13");
-			GameSettings.Experience = 길.귤(string10, 0);
+			GameSettings.Experience = PrefsCodec.Parse(string10, 0);
 			string string11 = PlayerPrefs.GetString("12");
-			GameSettings.SelectedIndex = 길.귤(string11, -1);
+			GameSettings.SelectedIndex = PrefsCodec.Parse(string11, -1);
 			string string15 = PlayerPrefs.GetString("15");
-			GameSettings.TotalDistance = 길.귤(string15, 0);
+			GameSettings.TotalDistance = PrefsCodec.Parse(string15, 0);
 			string string16 = PlayerPrefs.GetString("16");
-			GameSettings.Wins = 길.귤(string16, 0);
+			GameSettings.Wins = PrefsCodec.Parse(string16, 0);
 			string string12 = PlayerPrefs.GetString("2");
 			// Missing or unparseable entries fall back to 1, so a fresh install reports a first
 			// launch.
-			int num2 = 길.귤(string12, 1);
+			int num2 = PrefsCodec.Parse(string12, 1);
 			GameSettings.IsFirstLaunch = num2 == 1;
 			string string13 = PlayerPrefs.GetString("14");
-			int num3 = 길.귤(string13, 0);
+			int num3 = PrefsCodec.Parse(string13, 0);
 			GameSettings.SecondaryOption = num3 == 1;
 			// Default 1 keeps PrimaryOption on when nothing was stored, matching
 			// DefaultPrimaryOption.
 			string string14 = PlayerPrefs.GetString("10");
-			int num4 = 길.귤(string14, 1);
+			int num4 = PrefsCodec.Parse(string14, 1);
 			GameSettings.PrimaryOption = num4 == 1;
 		}
 
@@ -402,40 +402,40 @@ namespace Racing
 		/// </summary>
 		private static void WriteToPrefs()
 		{
-			string value = 길.귤(25);
+			string value = PrefsCodec.Format(25);
 			PlayerPrefs.SetString("1", value);
-			string value2 = 길.귤(GameSettings.MusicVolume);
+			string value2 = PrefsCodec.Format(GameSettings.MusicVolume);
 			PlayerPrefs.SetString("3", value2);
-			string value3 = 길.귤(GameSettings.SoundVolume);
+			string value3 = PrefsCodec.Format(GameSettings.SoundVolume);
 			PlayerPrefs.SetString("4", value3);
-			string value4 = 길.귤(GameSettings.UnlockedVehicles);
+			string value4 = PrefsCodec.Format(GameSettings.UnlockedVehicles);
 			PlayerPrefs.SetString("6", value4);
-			string value5 = 길.귤(GameSettings.OwnedItems);
+			string value5 = PrefsCodec.Format(GameSettings.OwnedItems);
 			PlayerPrefs.SetString("7", value5);
-			string value6 = 길.귤(GameSettings.SelectedVehicle);
+			string value6 = PrefsCodec.Format(GameSettings.SelectedVehicle);
 			PlayerPrefs.SetString("8", value6);
-			string value7 = 길.귤(GameSettings.PlayerName);
+			string value7 = PrefsCodec.Format(GameSettings.PlayerName);
 			PlayerPrefs.SetString("9", value7);
-			string value8 = 길.귤(GameSettings.Coins);
+			string value8 = PrefsCodec.Format(GameSettings.Coins);
 			PlayerPrefs.SetString("5", value8);
-			string value9 = 길.귤(GameSettings.Level);
+			string value9 = PrefsCodec.Format(GameSettings.Level);
 			PlayerPrefs.SetString("11", value9);
-			string value10 = 길.귤(GameSettings.Experience);
+			string value10 = PrefsCodec.Format(GameSettings.Experience);
 			PlayerPrefs.SetString("13", value10);
-			string value11 = 길.귤(GameSettings.SelectedIndex);
+			string value11 = PrefsCodec.Format(GameSettings.SelectedIndex);
 			PlayerPrefs.SetString("12", value11);
-			string value15 = 길.귤(GameSettings.TotalDistance);
+			string value15 = PrefsCodec.Format(GameSettings.TotalDistance);
 			PlayerPrefs.SetString("15", value15);
-			string value16 = 길.귤(GameSettings.Wins);
+			string value16 = PrefsCodec.Format(GameSettings.Wins);
 			PlayerPrefs.SetString("16", value16);
 			// Saving always stores 0 here, so any launch after the first save is no longer treated
 			// as the first, whatever IsFirstLaunch holds in memory.
-			string value12 = 길.귤(0);
+			string value12 = PrefsCodec.Format(0);
 			PlayerPrefs.SetString("2", value12);
 			// Booleans are stored as 1 or 0; on load only exactly 1 reads as true.
-			string value13 = 길.귤(GameSettings.SecondaryOption ? 1 : 0);
+			string value13 = PrefsCodec.Format(GameSettings.SecondaryOption ? 1 : 0);
 			PlayerPrefs.SetString("14", value13);
-			string value14 = 길.귤(GameSettings.PrimaryOption ? 1 : 0);
+			string value14 = PrefsCodec.Format(GameSettings.PrimaryOption ? 1 : 0);
 			PlayerPrefs.SetString("10", value14);
 		}
 	}

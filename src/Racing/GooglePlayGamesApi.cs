@@ -318,7 +318,7 @@ public class GooglePlayGamesApi : NetworkPlatform, GooglePlayGames.BasicApi.Mult
 		{
 			// The data is built only once the slot has opened, so it reflects the game state at
 			// that moment rather than when SaveGame was called.
-			this.CommitSave(metadata, 긡.궼());
+			this.CommitSave(metadata, CloudSave.ToBytes());
 		}
 		else
 		{
@@ -331,7 +331,7 @@ public class GooglePlayGamesApi : NetworkPlatform, GooglePlayGames.BasicApi.Mult
 		{
 			// Loaded bytes are applied before GameLoaded fires, so listeners see the restored
 			// state.
-			긡.귤(data);
+			CloudSave.Restore(data);
 			this.RaiseGameLoaded();
 		}
 		else

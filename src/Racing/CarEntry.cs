@@ -6,7 +6,7 @@ namespace Racing
 /// One bike of the CarRepository: its name (귤) and its prefab.
 /// </summary>
 [System.Serializable]
-public class 글
+public class CarEntry
 {
 	public string 귤;
 	public GameObject prefab;

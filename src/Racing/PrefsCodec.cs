@@ -8,13 +8,13 @@ namespace Racing
 /// Turns the values that GameSettings keeps in PlayerPrefs into strings and back; a missing or
 /// unparseable string gives the fallback.
 /// </summary>
-public static class 길
+public static class PrefsCodec
 {
 	// 리스트 항목 끝
 	const char END = ';';
 	const char ESCAPE = '\\';
 
-	public static int 귤(string value, int fallback)
+	public static int Parse(string value, int fallback)
 	{
 		int _result;
 		if(int.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out _result))
@@ -23,7 +23,7 @@ public static class 길
 		return fallback;
 	}
 
-	public static float 귤(string value, float fallback)
+	public static float Parse(string value, float fallback)
 	{
 		float _result;
 		if(float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _result))
@@ -32,7 +32,7 @@ public static class 길
 		return fallback;
 	}
 
-	public static string 귤(string value, string fallback)
+	public static string Parse(string value, string fallback)
 	{
 		if(string.IsNullOrEmpty(value))
 			return fallback;
@@ -43,7 +43,7 @@ public static class 길
 	/// <summary>
 	/// Every item ends with ';', and '\' escapes the next character, so any item round-trips.
 	/// </summary>
-	public static List<string> 금(string value)
+	public static List<string> ParseList(string value)
 	{
 		List<string> _list = new List<string>();
 		if(string.IsNullOrEmpty(value))
@@ -71,22 +71,22 @@ public static class 길
 		return _list;
 	}
 
-	public static string 귤(int value)
+	public static string Format(int value)
 	{
 		return value.ToString(CultureInfo.InvariantCulture);
 	}
 
-	public static string 귤(float value)
+	public static string Format(float value)
 	{
 		return value.ToString("R", CultureInfo.InvariantCulture);
 	}
 
-	public static string 귤(string value)
+	public static string Format(string value)
 	{
 		return value ?? string.Empty;
 	}
 
-	public static string 귤(List<string> value)
+	public static string Format(List<string> value)
 	{
 		StringBuilder _result = new StringBuilder();
 		foreach(string _item in value)
