@@ -178,7 +178,7 @@ public static class Program
             case "invite":
                 PlayGamesPlatform.Instance.RealTimeClient.DeliverInvitation(
                     new Invitation("invitation1", (int)uint.Parse(Arg(words, 1))), words.Length > 2 && words[2] == "auto");
-                Console.WriteLine("  variant kept: " + Multiplayer.긏() + ", inbox opened: " + PlayGamesPlatform.Instance.RealTimeClient.InboxOpened
+                Console.WriteLine("  variant kept: " + Multiplayer.Variant() + ", inbox opened: " + PlayGamesPlatform.Instance.RealTimeClient.InboxOpened
                     + ", accepted: " + (PlayGamesPlatform.Instance.RealTimeClient.LastAcceptedInvitationId ?? "none"));
                 Report();
                 break;

@@ -38,7 +38,7 @@ public class CarRepository : MonoBehaviour
     }
 
     // is there a bike of that name
-    public bool 금(string name)
+    public bool HasCar(string name)
     {
         return IndexOf(name) >= 0;
     }

@@ -53,7 +53,7 @@ public class GarageManager : MonoBehaviour
             CurrentCar.transform.localEulerAngles = Vector3.zero;
 
             CurrentCar.UpdateView();
-            CurrentCar.궼(GameSettings.PlayerName);
+            CurrentCar.SetRiderName(GameSettings.PlayerName);
             UpgradeManager.Instance().ApplyUpgrades(CurrentCar);
         }
 

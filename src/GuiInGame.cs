@@ -206,7 +206,7 @@ public class GuiInGame : MonoBehaviour {
 		this.ags.gameObject.SetActive (false);
 		this.agu.gameObject.SetActive (false);
 
-		AdmobHandler.궼 ();
+		AdmobHandler.HideBanner();
 
 		bool isMenuMode = GameManager.Mode == GameManager.RaceMode.Demo;
 
@@ -384,10 +384,10 @@ public class GuiInGame : MonoBehaviour {
 			this.HandleTilt ();
 
 			if (this.throttlePressed) {
-				GameManager.Instance.myRoarCar.긔();
+				GameManager.Instance.myRoarCar.Throttle();
 			}
 			if (this.brakePressed) {
-				GameManager.Instance.myRoarCar.긁();
+				GameManager.Instance.myRoarCar.Brake();
 			}
 
 			if (this.hornPressed) {
@@ -447,7 +447,7 @@ public class GuiInGame : MonoBehaviour {
 				// While the online results panel is open it is refilled every frame, so the labels
 				// follow late score and opponent status changes.
 				if (this.aij.activeSelf) {
-					if (global::Racing.Multiplayer.귒()) {
+					if (global::Racing.Multiplayer.OpponentRequestedRematch()) {
 						this.ajc.text = "Opponent is ready!";
 					}
 
@@ -487,7 +487,7 @@ public class GuiInGame : MonoBehaviour {
 					// Falls back to the "motoUnknown" sprite when the opponent's bike name is not
 					// known to CarRepository.
 					string opponentSprite = "motoUnknown";
-					if (CarRepository.Instance().금(global::Racing.Multiplayer.OpponentCarId())) {
+					if (CarRepository.Instance().HasCar(global::Racing.Multiplayer.OpponentCarId())) {
 						opponentSprite = global::Racing.Multiplayer.OpponentCarId();
 					}
 
@@ -532,7 +532,7 @@ public class GuiInGame : MonoBehaviour {
 		}
 		// Tilt is amplified six times and clamped, so about ±0.17 of lateral acceleration already
 		// gives full steering.
-		GameManager.Instance.myRoarCar.귤 (Mathf.Clamp (Input.acceleration.x * 6f, -1f, 1f));
+		GameManager.Instance.myRoarCar.Tilt (Mathf.Clamp (Input.acceleration.x * 6f, -1f, 1f));
 	}
 
 	/// <summary>
@@ -542,7 +542,7 @@ public class GuiInGame : MonoBehaviour {
 	/// </summary>
 	private void CheckRematch() {
 		if (GameManager.Mode == GameManager.RaceMode.Multiplayer && GameManager.Instance.State == GameManager.GameState.Finished) {
-			if (global::Racing.Multiplayer.긥() && global::Racing.Multiplayer.귒()) {
+			if (global::Racing.Multiplayer.RematchRequested() && global::Racing.Multiplayer.OpponentRequestedRematch()) {
 				RestartLevel();
 			}
 		}
@@ -601,12 +601,12 @@ public class GuiInGame : MonoBehaviour {
 
 		if (null == GameManager.Instance.myRoarCar) return;
 
-		if (Input.GetKey(KeyCode.UpArrow)) GameManager.Instance.myRoarCar.긔();
-		if (Input.GetKey(KeyCode.LeftArrow)) GameManager.Instance.myRoarCar.귢();
-		if (Input.GetKey(KeyCode.RightArrow)) GameManager.Instance.myRoarCar.긖();
-		if (Input.GetKey(KeyCode.DownArrow)) GameManager.Instance.myRoarCar.긁();
+		if (Input.GetKey(KeyCode.UpArrow)) GameManager.Instance.myRoarCar.Throttle();
+		if (Input.GetKey(KeyCode.LeftArrow)) GameManager.Instance.myRoarCar.SteerLeft();
+		if (Input.GetKey(KeyCode.RightArrow)) GameManager.Instance.myRoarCar.SteerRight();
+		if (Input.GetKey(KeyCode.DownArrow)) GameManager.Instance.myRoarCar.Brake();
 		if (Input.GetKeyUp(KeyCode.H))
-			GameManager.Instance.myRoarCar.궺();
+			GameManager.Instance.myRoarCar.Horn();
 
 		if (Input.GetKeyUp(KeyCode.F1)) {
 			Application.CaptureScreenshot(System.DateTime.Now.ToString("yyyy-MM-dd-HH-mm-ss") + ".png");
@@ -643,7 +643,7 @@ public class GuiInGame : MonoBehaviour {
 		this.hornPressed = pressed;
 
 		if (this.hornPressed) {
-			GameManager.Instance.myRoarCar.궺();
+			GameManager.Instance.myRoarCar.Horn();
 		}
 	}
 
@@ -747,7 +747,7 @@ public class GuiInGame : MonoBehaviour {
 			global::Racing.GameSettings.PrimaryOption = !global::Racing.GameSettings.PrimaryOption;
 
 			if (null != GameManager.Instance.myRoarCar) {
-				GameManager.Instance.myRoarCar.긥 (global::Racing.GameSettings.PrimaryOption);
+				GameManager.Instance.myRoarCar.SetTiltEnabled (global::Racing.GameSettings.PrimaryOption);
 			}
 
 			this.UpdateControlOptionLabel();
@@ -784,7 +784,7 @@ public class GuiInGame : MonoBehaviour {
 			if (this.isSharing) {
 				return;
 			}
-			StartCoroutine(긫());
+			StartCoroutine(ShareScreenshot());
 		}
 	}
 
@@ -834,7 +834,7 @@ public class GuiInGame : MonoBehaviour {
 
 	private void OnRematchButton(bool pressed) {
 		if (pressed) {
-			global::Racing.Multiplayer.귔 ();
+			global::Racing.Multiplayer.RequestRematch ();
 			this.ait.gameObject.SetActive (true);
 			this.aje.gameObject.SetActive (false);
 		}
@@ -996,14 +996,14 @@ public class GuiInGame : MonoBehaviour {
 			this.ahp.gameObject.SetActive (true);
 			this.ahp.text = "GAME PAUSED";
 
-			AdmobHandler.귤();
+			AdmobHandler.ShowBanner();
 		} else if (GameManager.Instance.State == GameManager.GameState.Playing) {
 			this.agk.SetActive(true);
 			this.ahi.PlayReverse ();
 			this.ahj.PlayReverse ();
 			this.ajf.SetActive (false);
 
-			AdmobHandler.궼();
+			AdmobHandler.HideBanner();
 
 			if (GameManager.Mode == GameManager.RaceMode.Multiplayer) {
 				this.ShowProgressBar ();
@@ -1014,7 +1014,7 @@ public class GuiInGame : MonoBehaviour {
 			switch(GameManager.Mode)
 			{
 			case GameManager.RaceMode.Single:
-				AdmobHandler.귤();
+				AdmobHandler.ShowBanner();
 				break;
 			}
 			
@@ -1029,10 +1029,10 @@ public class GuiInGame : MonoBehaviour {
 				this.aib.text = GameManager.Instance.Coins.ToString();
 			}
 
-			// At race end the rider is switched by 긛 (true) and given GameSettings.PlayerName.
+			// At race end the bike stops taking input and shows GameSettings.PlayerName.
 			if (null != GameManager.Instance.myRoarCar) {
-				GameManager.Instance.myRoarCar.긛 (true);
-				GameManager.Instance.myRoarCar.귤 (global::Racing.GameSettings.PlayerName);
+				GameManager.Instance.myRoarCar.SetRaceEnded (true);
+				GameManager.Instance.myRoarCar.SetRiderName (global::Racing.GameSettings.PlayerName);
 			}
 		}
 	}
@@ -1054,7 +1054,7 @@ public class GuiInGame : MonoBehaviour {
 		this.ajh.text = global::Racing.Multiplayer.LocalPlayer().DisplayName;
 
 		string opponentSprite = "motoUnknown";
-		if (CarRepository.Instance().금(global::Racing.Multiplayer.OpponentCarId())) {
+		if (CarRepository.Instance().HasCar(global::Racing.Multiplayer.OpponentCarId())) {
 			opponentSprite = global::Racing.Multiplayer.OpponentCarId();
 		}
 
@@ -1114,13 +1114,13 @@ public class GuiInGame : MonoBehaviour {
 	/// </summary>
 	private IEnumerator ShowInterstitialDelayed() {
 		yield return new WaitForSeconds (1f);
-		AdmobHandler.금();
+		AdmobHandler.ShowInterstitial();
 	}
 
 	/// <summary>
 	/// Returns the last GuiInGame whose Awake ran.
 	/// </summary>
-	public static GuiInGame 긁() {
+	public static GuiInGame GetInstance() {
 		return GuiInGame.instance;
 	}
 	
@@ -1167,7 +1167,7 @@ public class GuiInGame : MonoBehaviour {
 		this.agj.SetActive(true);
 	}
 
-	public IEnumerator 긫() {
+	public IEnumerator ShareScreenshot() {
 		this.isSharing = true;
 
 		// Waits for end of frame so the screenshot is taken once the frame is fully rendered.

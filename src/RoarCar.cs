@@ -88,7 +88,7 @@ public class RoarCar : MonoBehaviour
     }
 
     // throttle, called each frame while held
-    public void 긔()
+    public void Throttle()
     {
         if (TakesInput())
         {
@@ -101,7 +101,7 @@ public class RoarCar : MonoBehaviour
     }
 
     // brake
-    public void 긁()
+    public void Brake()
     {
         if (TakesInput())
         {
@@ -111,19 +111,19 @@ public class RoarCar : MonoBehaviour
     }
 
     // steer left
-    public void 귢()
+    public void SteerLeft()
     {
         Steer(-1f);
     }
 
     // steer right
-    public void 긖()
+    public void SteerRight()
     {
         Steer(1f);
     }
 
     // tilt steering, -1..1; counts only while tilt is on
-    public void 귤(float tilt)
+    public void Tilt(float tilt)
     {
         if (_tiltEnabled)
         {
@@ -132,7 +132,7 @@ public class RoarCar : MonoBehaviour
     }
 
     // tilt on or off
-    public void 긥(bool tiltEnabled)
+    public void SetTiltEnabled(bool tiltEnabled)
     {
         _tiltEnabled = tiltEnabled;
     }
@@ -150,7 +150,7 @@ public class RoarCar : MonoBehaviour
     }
 
     // the horn button: sounds the horn and starts a short boost
-    public void 궺()
+    public void Horn()
     {
         if (null != hornSound)
         {
@@ -163,23 +163,18 @@ public class RoarCar : MonoBehaviour
     }
 
     // the race-end switch: the player's input no longer steers the bike
-    public void 긛(bool raceEnded)
+    public void SetRaceEnded(bool raceEnded)
     {
         _raceEnded = raceEnded;
     }
 
     // the rider's name shown with the bike
-    public void 궼(string riderName)
+    public void SetRiderName(string riderName)
     {
         if (null != nameLabel)
         {
             nameLabel.text = riderName;
         }
-    }
-
-    public void 귤(string riderName)
-    {
-        궼(riderName);
     }
 
     public float BoostTime()

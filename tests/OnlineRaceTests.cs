@@ -71,7 +71,7 @@ public class OnlineRaceTests : Game
         RunUntil(() => Manager.State == GameManager.GameState.Playing);
         NetEntity opponent = Multiplayer.RemotePlayer().Entity;
         Assert.Equal("moto2", opponent.name);
-        Assert.Equal(2, opponent.GetComponent<RtmView>().귤());
+        Assert.Equal(2, opponent.GetComponent<RtmView>().ViewId());
         Assert.Equal(Scenes.Lanes[2], opponent.transform.position.x);
         Assert.Equal(Scenes.Lanes[1], Bike.transform.position.x);
         Assert.Equal("Rival", Gui.ajj.text);
@@ -123,7 +123,7 @@ public class OnlineRaceTests : Game
         FromOpponent(Ready("moto3"));
         RunUntil(() => Manager.State == GameManager.GameState.Playing);
         Assert.Equal(Scenes.Lanes[2], Bike.transform.position.x);
-        Assert.Equal(1, Multiplayer.RemotePlayer().Entity.GetComponent<RtmView>().귤());
+        Assert.Equal(1, Multiplayer.RemotePlayer().Entity.GetComponent<RtmView>().ViewId());
     }
 
     [Theory]

@@ -33,7 +33,7 @@ public class PlatformTests : Game
         EngineHost.LoadScene("road1");
         Platform.RealTimeClient.DeliverInvitation(new Invitation("inv" + variant + autoAccept, (int)variant), autoAccept);
         Scenes.Run(0.1f);
-        Assert.Equal(variant, Multiplayer.긏());
+        Assert.Equal(variant, Multiplayer.Variant());
         Assert.Equal(outcome == "garage", Platform.RealTimeClient.LastAcceptedInvitationId == "inv" + variant + autoAccept);
         Assert.Equal(outcome == "garage" ? "garage" : "road1", Application.loadedLevelName);
         Assert.Equal(outcome == "inbox", Platform.RealTimeClient.InboxOpened);

@@ -175,7 +175,7 @@ public class SoloRaceTests : SoloRace
         Bike.transform.position = new Vector3(RoarCar.ROAD_HALF_WIDTH, 0f, Bike.transform.position.z);
         Throttle(Bike.maxSpeed);
         EngineHost.SetKey(KeyCode.UpArrow, true);
-        Bike.궺();
+        Bike.Horn();
         Scenes.Run(Bike.boostDuration);
         Assert.True(Bike.currSpeed > Bike.maxSpeed);
         RunUntil(() => Bike.currSpeed == Bike.maxSpeed, 5f);

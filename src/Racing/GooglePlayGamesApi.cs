@@ -43,14 +43,14 @@ public class GooglePlayGamesApi : NetworkPlatform, GooglePlayGames.BasicApi.Mult
 	{
 		// The invitation's variant is handed on before any scene check, so it is recorded even
 		// when the invitation is then ignored.
-		Multiplayer.귤((uint)invitation.Variant);
+		Multiplayer.SetVariant((uint)invitation.Variant);
 
 		// Invitations are dropped silently unless the game manager allows them for the current
 		// state.
-		if( false == GameManager.IsRoadCode(Multiplayer.긏()) )
+		if( false == GameManager.IsRoadCode(Multiplayer.Variant()) )
 			return;
 
-		string _scene = GameManager.GetRoadName(Multiplayer.긏());
+		string _scene = GameManager.GetRoadName(Multiplayer.Variant());
 		// Only the "road1" scene reacts to invitations; string.Compare returns 0 only on an exact,
 		// case-sensitive match, so any other scene ignores the invitation.
 		switch( string.Compare("road1", _scene) )
@@ -58,7 +58,7 @@ public class GooglePlayGamesApi : NetworkPlatform, GooglePlayGames.BasicApi.Mult
 			// 도로
 			case 0:
 			{
-				Multiplayer.귤(Multiplayer.fh.궼);
+				Multiplayer.SetJoinState(Multiplayer.JoinState.FromInvitation);
 
 				if(shouldAutoAccept)
 				{

@@ -7,10 +7,10 @@ namespace Racing
 public static class Multiplayer
 {
 	// 초대 참가 상태
-	public enum fh
+	public enum JoinState
 	{
-		귤 = 0,		// none
-		궼 = 1,		// joining from an invitation
+		None = 0,
+		FromInvitation = 1,
 	}
 
 	const byte TARGET = 255;
@@ -26,7 +26,7 @@ public static class Multiplayer
 	static bool opponentRematchAsked;
 
 	static uint variant;
-	static fh joinState;
+	static JoinState joinState;
 
 	public static NetworkPlatform Room()
 	{
@@ -123,7 +123,7 @@ public static class Multiplayer
 	}
 
 	// 재경기 요청
-	public static void 귔()
+	public static void RequestRematch()
 	{
 		Multiplayer.rematchAsked = true;
 		RoomJoinPacket _packet = new RoomJoinPacket();
@@ -131,12 +131,12 @@ public static class Multiplayer
 		Multiplayer.Room().SendToAll(true, _packet, TARGET);
 	}
 
-	public static bool 긥()
+	public static bool RematchRequested()
 	{
 		return Multiplayer.rematchAsked;
 	}
 
-	public static bool 귒()
+	public static bool OpponentRequestedRematch()
 	{
 		return Multiplayer.opponentRematchAsked;
 	}
@@ -161,17 +161,17 @@ public static class Multiplayer
 		Multiplayer.opponentRematchAsked = false;
 	}
 
-	public static void 귤(uint variant)
+	public static void SetVariant(uint variant)
 	{
 		Multiplayer.variant = variant;
 	}
 
-	public static uint 긏()
+	public static uint Variant()
 	{
 		return Multiplayer.variant;
 	}
 
-	public static void 귤(fh state)
+	public static void SetJoinState(JoinState state)
 	{
 		Multiplayer.joinState = state;
 	}

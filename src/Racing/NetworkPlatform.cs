@@ -314,9 +314,9 @@ public abstract class NetworkPlatform
 			// throw.
 			foreach(KeyValuePair<NetEntity, RtmView> _kp in this.viewsByEntity)
 			{
-				if(_kp.Value.궼() == a)
+				if(_kp.Value.Owner() == a)
 				{
-					this.viewsById.Remove(_kp.Value.귤());
+					this.viewsById.Remove(_kp.Value.ViewId());
 					this.viewsByEntity.Remove(_kp.Key);
 					break;
 				}
@@ -360,7 +360,7 @@ public abstract class NetworkPlatform
 		{
 			foreach(KeyValuePair<byte, RtmView> _kp in this.viewsById)
 			{
-				_kp.Value.귤(reliable, senderId, data);
+				_kp.Value.Receive(reliable, senderId, data);
 			}
 		}
 		else
@@ -368,7 +368,7 @@ public abstract class NetworkPlatform
 			// Messages for unregistered view ids are silently dropped.
 			RtmView a = this.GetView(viewId);
 			if(null != a)
-				a.귤(reliable, senderId, data);
+				a.Receive(reliable, senderId, data);
 		}
 	}
 
@@ -389,13 +389,13 @@ public abstract class NetworkPlatform
 	/// </summary>
 	public void RegisterView(RtmView view)
 	{
-		if(this.viewsById.ContainsKey(view.귤()))
+		if(this.viewsById.ContainsKey(view.ViewId()))
 		{
-			this.viewsById[view.귤()] = view;
+			this.viewsById[view.ViewId()] = view;
 		}
 		else
 		{
-			this.viewsById.Add(view.귤(), view);
+			this.viewsById.Add(view.ViewId(), view);
 		}
 	}
 

@@ -25,7 +25,7 @@ public class RtmPlayerSync : MonoBehaviour
 		_packet.Value1 = _position.y;
 		_packet.Value2 = _position.z;
 		_packet.Value3 = this.GetComponent<RoarCar>().currSpeed;
-		Multiplayer.Room().SendToAll(false, _packet, this.GetComponent<RtmView>().귤());
+		Multiplayer.Room().SendToAll(false, _packet, this.GetComponent<RtmView>().ViewId());
 	}
 
 	public void Receive(PositionPacket packet)

@@ -20,18 +20,18 @@ public class RtmView : MonoBehaviour
 		this.owner = player;
 	}
 
-	public byte 귤()
+	public byte ViewId()
 	{
 		return this.id;
 	}
 
-	public NetPlayer 궼()
+	public NetPlayer Owner()
 	{
 		return this.owner;
 	}
 
 	// 이 뷰로 온 메시지
-	public void 귤(bool reliable, string senderId, IPacket data)
+	public void Receive(bool reliable, string senderId, IPacket data)
 	{
 		RtmPlayerSync _sync = this.GetComponent<RtmPlayerSync>();
 		if(null != _sync && data is PositionPacket)

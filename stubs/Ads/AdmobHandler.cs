@@ -5,17 +5,17 @@ public static class AdmobHandler
 
     public static int InterstitialsShown { get; private set; }
 
-    public static void 귤()
+    public static void ShowBanner()
     {
         BannerVisible = true;
     }
 
-    public static void 궼()
+    public static void HideBanner()
     {
         BannerVisible = false;
     }
 
-    public static void 금()
+    public static void ShowInterstitial()
     {
         InterstitialsShown++;
     }
