@@ -91,17 +91,17 @@ namespace Racing
 
 		static GameSettings()
 		{
-			GameSettings.MusicVolume = 1f;
-			GameSettings.SoundVolume = 1f;
-			GameSettings.IsFirstLaunch = true;
-			GameSettings.SecondaryOption = false;
-			GameSettings.Coins = 750;
-			GameSettings.SelectedVehicle = "moto4";
-			GameSettings.PlayerName = "Player";
-			GameSettings.PrimaryOption = true;
+			GameSettings.MusicVolume = GameSettings.DefaultMusicVolume;
+			GameSettings.SoundVolume = GameSettings.DefaultSoundVolume;
+			GameSettings.IsFirstLaunch = GameSettings.DefaultFirstLaunch;
+			GameSettings.SecondaryOption = GameSettings.DefaultSecondaryOption;
+			GameSettings.Coins = GameSettings.DefaultCoins;
+			GameSettings.SelectedVehicle = GameSettings.DefaultVehicle;
+			GameSettings.PlayerName = GameSettings.DefaultPlayerName;
+			GameSettings.PrimaryOption = GameSettings.DefaultPrimaryOption;
 			GameSettings.Level = 0;
 			GameSettings.Experience = 0;
-			GameSettings.SelectedIndex = -1;
+			GameSettings.SelectedIndex = GameSettings.DefaultSelectedIndex;
 			GameSettings.TotalDistance = 0;
 			GameSettings.Wins = 0;
 			GameSettings.UnlockedVehicles = new List<string>();
@@ -111,10 +111,9 @@ namespace Racing
 			GameSettings.Load();
 			// The starting bike stays unlocked even if stored data omits it, so the default
 			// selection is always usable.
-			bool flag = !GameSettings.UnlockedVehicles.Contains("moto4");
-			if (flag)
+			if (!GameSettings.UnlockedVehicles.Contains(GameSettings.DefaultVehicle))
 			{
-				GameSettings.UnlockedVehicles.Add("moto4");
+				GameSettings.UnlockedVehicles.Add(GameSettings.DefaultVehicle);
 			}
 		}
 
@@ -322,24 +321,23 @@ namespace Racing
 		/// </summary>
 		public static void ResetToDefaults()
 		{
-			GameSettings.MusicVolume = 1f;
-			GameSettings.SoundVolume = 1f;
-			GameSettings.IsFirstLaunch = true;
-			GameSettings.Coins = 750;
-			GameSettings.SelectedVehicle = "moto4";
-			GameSettings.PlayerName = "Player";
+			GameSettings.MusicVolume = GameSettings.DefaultMusicVolume;
+			GameSettings.SoundVolume = GameSettings.DefaultSoundVolume;
+			GameSettings.IsFirstLaunch = GameSettings.DefaultFirstLaunch;
+			GameSettings.Coins = GameSettings.DefaultCoins;
+			GameSettings.SelectedVehicle = GameSettings.DefaultVehicle;
+			GameSettings.PlayerName = GameSettings.DefaultPlayerName;
 			GameSettings.Level = 0;
 			GameSettings.Experience = 0;
-			GameSettings.SelectedIndex = -1;
+			GameSettings.SelectedIndex = GameSettings.DefaultSelectedIndex;
 			GameSettings.TotalDistance = 0;
 			GameSettings.Wins = 0;
 			GameSettings.UnlockedVehicles = new List<string>();
 			GameSettings.OwnedItems = new List<string>();
 			// The list was just created empty, so this always adds the starting bike.
-			bool flag = !GameSettings.UnlockedVehicles.Contains("moto4");
-			if (flag)
+			if (!GameSettings.UnlockedVehicles.Contains(GameSettings.DefaultVehicle))
 			{
-				GameSettings.UnlockedVehicles.Add("moto4");
+				GameSettings.UnlockedVehicles.Add(GameSettings.DefaultVehicle);
 			}
 		}
 
@@ -354,89 +352,54 @@ namespace Racing
 		/// </summary>
 		private static void LoadFromPrefs()
 		{
-			string @string = PlayerPrefs.GetString("1");
 			// Value is read but never applied; version 25 matches what WriteToPrefs stores.
-			int num = PrefsCodec.Parse(@string, 25);
-			string string2 = PlayerPrefs.GetString("3");
-			GameSettings.MusicVolume = PrefsCodec.Parse(string2, 1f);
-			string string3 = PlayerPrefs.GetString("4");
-			GameSettings.SoundVolume = PrefsCodec.Parse(string3, 1f);
-			string string4 = PlayerPrefs.GetString("6");
-			GameSettings.UnlockedVehicles = PrefsCodec.ParseList(string4);
-			string string5 = PlayerPrefs.GetString("7");
-			GameSettings.OwnedItems = PrefsCodec.ParseList(string5);
-			string string6 = PlayerPrefs.GetString("8");
-			GameSettings.SelectedVehicle = PrefsCodec.Parse(string6, "moto4");
-			string string7 = PlayerPrefs.GetString("9");
-			GameSettings.PlayerName = PrefsCodec.Parse(string7, "Player");
-			string string8 = PlayerPrefs.GetString("5");
-			GameSettings.Coins = PrefsCodec.Parse(string8, 750);
-			string string9 = PlayerPrefs.GetString("11");
-			GameSettings.Level = PrefsCodec.Parse(string9, 0);
-			string string10 = PlayerPrefs.GetString("13");
-			GameSettings.Experience = PrefsCodec.Parse(string10, 0);
-			string string11 = PlayerPrefs.GetString("12");
-			GameSettings.SelectedIndex = PrefsCodec.Parse(string11, -1);
-			string string15 = PlayerPrefs.GetString("15");
-			GameSettings.TotalDistance = PrefsCodec.Parse(string15, 0);
-			string string16 = PlayerPrefs.GetString("16");
-			GameSettings.Wins = PrefsCodec.Parse(string16, 0);
-			string string12 = PlayerPrefs.GetString("2");
+			int version = PrefsCodec.Parse(PlayerPrefs.GetString(GameSettings.KeyVersion), 25);
+			GameSettings.MusicVolume = PrefsCodec.Parse(PlayerPrefs.GetString(GameSettings.KeyMusicVolume), GameSettings.DefaultMusicVolume);
+			GameSettings.SoundVolume = PrefsCodec.Parse(PlayerPrefs.GetString(GameSettings.KeySoundVolume), GameSettings.DefaultSoundVolume);
+			GameSettings.UnlockedVehicles = PrefsCodec.ParseList(PlayerPrefs.GetString(GameSettings.KeyUnlockedVehicles));
+			GameSettings.OwnedItems = PrefsCodec.ParseList(PlayerPrefs.GetString(GameSettings.KeyOwnedItems));
+			GameSettings.SelectedVehicle = PrefsCodec.Parse(PlayerPrefs.GetString(GameSettings.KeySelectedVehicle), GameSettings.DefaultVehicle);
+			GameSettings.PlayerName = PrefsCodec.Parse(PlayerPrefs.GetString(GameSettings.KeyPlayerName), GameSettings.DefaultPlayerName);
+			GameSettings.Coins = PrefsCodec.Parse(PlayerPrefs.GetString(GameSettings.KeyCoins), GameSettings.DefaultCoins);
+			GameSettings.Level = PrefsCodec.Parse(PlayerPrefs.GetString(GameSettings.KeyLevel), 0);
+			GameSettings.Experience = PrefsCodec.Parse(PlayerPrefs.GetString(GameSettings.KeyExperience), 0);
+			GameSettings.SelectedIndex = PrefsCodec.Parse(PlayerPrefs.GetString(GameSettings.KeySelectedIndex), GameSettings.DefaultSelectedIndex);
+			GameSettings.TotalDistance = PrefsCodec.Parse(PlayerPrefs.GetString(GameSettings.KeyTotalDistance), 0);
+			GameSettings.Wins = PrefsCodec.Parse(PlayerPrefs.GetString(GameSettings.KeyWins), 0);
 			// Missing or unparseable entries fall back to 1, so a fresh install reports a first
 			// launch.
-			int num2 = PrefsCodec.Parse(string12, 1);
-			GameSettings.IsFirstLaunch = num2 == 1;
-			string string13 = PlayerPrefs.GetString("14");
-			int num3 = PrefsCodec.Parse(string13, 0);
-			GameSettings.SecondaryOption = num3 == 1;
+			GameSettings.IsFirstLaunch = PrefsCodec.Parse(PlayerPrefs.GetString(GameSettings.KeyFirstLaunch), 1) == 1;
+			GameSettings.SecondaryOption = PrefsCodec.Parse(PlayerPrefs.GetString(GameSettings.KeySecondaryOption), 0) == 1;
 			// Default 1 keeps PrimaryOption on when nothing was stored, matching
 			// DefaultPrimaryOption.
-			string string14 = PlayerPrefs.GetString("10");
-			int num4 = PrefsCodec.Parse(string14, 1);
-			GameSettings.PrimaryOption = num4 == 1;
+			GameSettings.PrimaryOption = PrefsCodec.Parse(PlayerPrefs.GetString(GameSettings.KeyPrimaryOption), 1) == 1;
 		}
 
 		/// <summary>
-		/// Key strings here must stay equal to those in LoadFromPrefs; changing one orphans stored
+		/// The keys are the constants that LoadFromPrefs reads too; changing one orphans stored
 		/// data.
 		/// </summary>
 		private static void WriteToPrefs()
 		{
-			string value = PrefsCodec.Format(25);
-			PlayerPrefs.SetString("1", value);
-			string value2 = PrefsCodec.Format(GameSettings.MusicVolume);
-			PlayerPrefs.SetString("3", value2);
-			string value3 = PrefsCodec.Format(GameSettings.SoundVolume);
-			PlayerPrefs.SetString("4", value3);
-			string value4 = PrefsCodec.Format(GameSettings.UnlockedVehicles);
-			PlayerPrefs.SetString("6", value4);
-			string value5 = PrefsCodec.Format(GameSettings.OwnedItems);
-			PlayerPrefs.SetString("7", value5);
-			string value6 = PrefsCodec.Format(GameSettings.SelectedVehicle);
-			PlayerPrefs.SetString("8", value6);
-			string value7 = PrefsCodec.Format(GameSettings.PlayerName);
-			PlayerPrefs.SetString("9", value7);
-			string value8 = PrefsCodec.Format(GameSettings.Coins);
-			PlayerPrefs.SetString("5", value8);
-			string value9 = PrefsCodec.Format(GameSettings.Level);
-			PlayerPrefs.SetString("11", value9);
-			string value10 = PrefsCodec.Format(GameSettings.Experience);
-			PlayerPrefs.SetString("13", value10);
-			string value11 = PrefsCodec.Format(GameSettings.SelectedIndex);
-			PlayerPrefs.SetString("12", value11);
-			string value15 = PrefsCodec.Format(GameSettings.TotalDistance);
-			PlayerPrefs.SetString("15", value15);
-			string value16 = PrefsCodec.Format(GameSettings.Wins);
-			PlayerPrefs.SetString("16", value16);
+			PlayerPrefs.SetString(GameSettings.KeyVersion, PrefsCodec.Format(25));
+			PlayerPrefs.SetString(GameSettings.KeyMusicVolume, PrefsCodec.Format(GameSettings.MusicVolume));
+			PlayerPrefs.SetString(GameSettings.KeySoundVolume, PrefsCodec.Format(GameSettings.SoundVolume));
+			PlayerPrefs.SetString(GameSettings.KeyUnlockedVehicles, PrefsCodec.Format(GameSettings.UnlockedVehicles));
+			PlayerPrefs.SetString(GameSettings.KeyOwnedItems, PrefsCodec.Format(GameSettings.OwnedItems));
+			PlayerPrefs.SetString(GameSettings.KeySelectedVehicle, PrefsCodec.Format(GameSettings.SelectedVehicle));
+			PlayerPrefs.SetString(GameSettings.KeyPlayerName, PrefsCodec.Format(GameSettings.PlayerName));
+			PlayerPrefs.SetString(GameSettings.KeyCoins, PrefsCodec.Format(GameSettings.Coins));
+			PlayerPrefs.SetString(GameSettings.KeyLevel, PrefsCodec.Format(GameSettings.Level));
+			PlayerPrefs.SetString(GameSettings.KeyExperience, PrefsCodec.Format(GameSettings.Experience));
+			PlayerPrefs.SetString(GameSettings.KeySelectedIndex, PrefsCodec.Format(GameSettings.SelectedIndex));
+			PlayerPrefs.SetString(GameSettings.KeyTotalDistance, PrefsCodec.Format(GameSettings.TotalDistance));
+			PlayerPrefs.SetString(GameSettings.KeyWins, PrefsCodec.Format(GameSettings.Wins));
 			// Saving always stores 0 here, so any launch after the first save is no longer treated
 			// as the first, whatever IsFirstLaunch holds in memory.
-			string value12 = PrefsCodec.Format(0);
-			PlayerPrefs.SetString("2", value12);
+			PlayerPrefs.SetString(GameSettings.KeyFirstLaunch, PrefsCodec.Format(0));
 			// Booleans are stored as 1 or 0; on load only exactly 1 reads as true.
-			string value13 = PrefsCodec.Format(GameSettings.SecondaryOption ? 1 : 0);
-			PlayerPrefs.SetString("14", value13);
-			string value14 = PrefsCodec.Format(GameSettings.PrimaryOption ? 1 : 0);
-			PlayerPrefs.SetString("10", value14);
+			PlayerPrefs.SetString(GameSettings.KeySecondaryOption, PrefsCodec.Format(GameSettings.SecondaryOption ? 1 : 0));
+			PlayerPrefs.SetString(GameSettings.KeyPrimaryOption, PrefsCodec.Format(GameSettings.PrimaryOption ? 1 : 0));
 		}
 	}
 }
