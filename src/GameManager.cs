@@ -212,7 +212,7 @@ public class GameManager : MonoBehaviour
             }
             if (Score > 0)
             {
-                Achievements.ReportScore((long)Score);
+                Achievements.ReportScore(Score);
             }
             GameSettings.Save();
         }
@@ -417,16 +417,16 @@ public class GameManager : MonoBehaviour
                 }
                 // Seeds five cars ahead of the start, at 70, 90, 110, 130 and 150 units. The gap
                 // grows only when a car was actually placed.
-                float num = 70f;
+                float distanceAhead = 70f;
                 for (int j = 0; j < 5; j++)
                 {
                     float x = roadPositions[UnityEngine.Random.Range(0, roadPositions.Count)];
                     CarAI carAIFromPool = GetCarAIFromPool();
                     if (null != carAIFromPool)
                     {
-                        carAIFromPool.transform.position = new Vector3(x, 0f, myRoarCar.transform.position.z + num);
+                        carAIFromPool.transform.position = new Vector3(x, 0f, myRoarCar.transform.position.z + distanceAhead);
                         carAIFromPool.gameObject.SetActive(true);
-                        num += 20f;
+                        distanceAhead += 20f;
                     }
                 }
             }
@@ -468,24 +468,24 @@ public class GameManager : MonoBehaviour
         {
             return;
         }
-        int num = 0;
+        int activeCars = 0;
         foreach (CarAI trafficCar in _trafficCars)
         {
             if (trafficCar.gameObject.activeSelf)
             {
-                num++;
+                activeCars++;
             }
         }
         // At most 30 traffic cars are active at once. New cars appear 200 units ahead of the
         // player.
-        if (num < 30)
+        if (activeCars < 30)
         {
             // The spawn interval gets shorter as speed rises: 70/speed seconds, clamped to 0.2–1.2
             // s. Example: at speed 140 the interval is 0.5 s. No car spawns at speed 25 or below,
             // which also keeps the division away from zero.
-            float num2 = 70f / myRoarCar.currSpeed;
-            num2 = Mathf.Clamp(num2, 0.2f, 1.2f);
-            if (Time.time - _spawnTime > num2 && myRoarCar.currSpeed > 25f)
+            float spawnInterval = 70f / myRoarCar.currSpeed;
+            spawnInterval = Mathf.Clamp(spawnInterval, 0.2f, 1.2f);
+            if (Time.time - _spawnTime > spawnInterval && myRoarCar.currSpeed > 25f)
             {
                 float x = roadPositions[UnityEngine.Random.Range(0, roadPositions.Count)];
                 CarAI carAIFromPool = GetCarAIFromPool();
@@ -497,12 +497,12 @@ public class GameManager : MonoBehaviour
                 }
             }
         }
-        foreach (CarAI trafficCar2 in _trafficCars)
+        foreach (CarAI trafficCar in _trafficCars)
         {
             // Cars more than 150 units behind the player go back to the pool by being deactivated.
-            if (myRoarCar.transform.position.z - trafficCar2.transform.position.z > 150f)
+            if (myRoarCar.transform.position.z - trafficCar.transform.position.z > 150f)
             {
-                trafficCar2.gameObject.SetActive(false);
+                trafficCar.gameObject.SetActive(false);
             }
         }
     }
@@ -536,46 +536,46 @@ public class GameManager : MonoBehaviour
     private void GenerateMultiplayerTraffic()
     {
         BlackMarblePacket trafficData = BlackMarblePacket.Create();
-        float num = myRoarCar.transform.position.z + 70f;
-        float num2 = 30f;
-        int index = 0;
-        float xPosition = roadPositions[index];
+        float z = myRoarCar.transform.position.z + 70f;
+        float pairGap = 30f;
+        int lane = 0;
+        float xPosition = roadPositions[lane];
         // The host builds 40 cars in pairs. Even b picks a random lane and moves 30 units further
         // ahead. Odd b takes the next lane at the same z, wrapping modulo the lane count. Each
         // entry's model, lane index and z go into trafficData so the guest can rebuild the same
         // layout.
-        for (byte b = 0; b < 40; b = (byte)(b + 1))
+        for (byte b = 0; b < BlackMarblePacket.Count; b++)
         {
-            int index2 = UnityEngine.Random.Range(0, CarRepoMultiplayerAI.Instance().cars.Count);
+            int model = UnityEngine.Random.Range(0, CarRepoMultiplayerAI.Instance().cars.Count);
             if (b % 2 == 0)
             {
-                index = UnityEngine.Random.Range(0, roadPositions.Count);
-                xPosition = roadPositions[index];
-                num += num2;
+                lane = UnityEngine.Random.Range(0, roadPositions.Count);
+                xPosition = roadPositions[lane];
+                z += pairGap;
             }
             else
             {
-                index = (index + 1) % roadPositions.Count;
-                xPosition = roadPositions[index];
+                lane = (lane + 1) % roadPositions.Count;
+                xPosition = roadPositions[lane];
             }
-            GameObject gameObject = CarRepoMultiplayerAI.GetCar(index2);
-            if (null != gameObject)
+            GameObject car = CarRepoMultiplayerAI.GetCar(model);
+            if (null != car)
             {
-                gameObject.transform.position = new Vector3(xPosition, 0.007767067f, num);
-                CarAI component = gameObject.GetComponent<CarAI>();
+                car.transform.position = new Vector3(xPosition, 0.007767067f, z);
+                CarAI component = car.GetComponent<CarAI>();
                 if (null != component)
                 {
                     // The id is the slot index b. DisableTrafficCar uses it as an index into
                     // _trafficCars, so cars must be added in slot order.
-                    component.SetId((int)b);
+                    component.SetId(b);
                     _trafficCars.Add(component);
                 }
             }
-            TrafficCarData element = new TrafficCarData();
-            element.model = (byte)index2;
-            element.lane = (byte)index;
-            element.z = num;
-            trafficData.Marbles[b] = element;
+            TrafficCarData entry = new TrafficCarData();
+            entry.model = (byte)model;
+            entry.lane = (byte)lane;
+            entry.z = z;
+            trafficData.Marbles[b] = entry;
         }
         Multiplayer.SendTraffic(trafficData);
     }
@@ -584,35 +584,32 @@ public class GameManager : MonoBehaviour
     {
         // Runs only after WaitForOpponent has seen ReceivedTraffic().HasValue, so Value is present
         // here.
-        BlackMarblePacket value = Multiplayer.ReceivedTraffic().Value;
-        for (byte b = 0; b < 40; b = (byte)(b + 1))
+        BlackMarblePacket traffic = Multiplayer.ReceivedTraffic().Value;
+        for (byte b = 0; b < BlackMarblePacket.Count; b++)
         {
-            TrafficCarData element = value.Marbles[b];
-            int index = element.model;
-            int index2 = element.lane;
+            TrafficCarData entry = traffic.Marbles[b];
             // The lane byte indexes the local roadPositions. Both peers must therefore share the
             // same lane list.
-            float xPosition = roadPositions[index2];
-            float zpos = element.z;
-            GameObject gameObject = CarRepoMultiplayerAI.GetCar(index);
-            if (null != gameObject)
+            float xPosition = roadPositions[entry.lane];
+            GameObject car = CarRepoMultiplayerAI.GetCar(entry.model);
+            if (null != car)
             {
-                gameObject.transform.position = new Vector3(xPosition, 0.007767067f, zpos);
-                CarAI component = gameObject.GetComponent<CarAI>();
+                car.transform.position = new Vector3(xPosition, 0.007767067f, entry.z);
+                CarAI component = car.GetComponent<CarAI>();
                 if (null != component)
                 {
-                    component.SetId((int)b);
+                    component.SetId(b);
                     _trafficCars.Add(component);
                 }
             }
         }
     }
 
-    public void DisableTrafficCar(int _id)
+    public void DisableTrafficCar(int id)
     {
-        if (_id >= 0 && _id < _trafficCars.Count)
+        if (id >= 0 && id < _trafficCars.Count)
         {
-            _trafficCars[_id].Disable();
+            _trafficCars[id].Disable();
         }
     }
 
@@ -623,7 +620,7 @@ public class GameManager : MonoBehaviour
         // Example: at z = 1260, s = 12, so the piece moves to z = 1500. _lastSegment makes this
         // happen only once per segment.
         int segment = (int)Mathf.Floor(CurrentZ / 100f);
-        if (segment > _lastSegment && CurrentZ > (float)(segment * 100 + 50))
+        if (segment > _lastSegment && CurrentZ > segment * 100 + 50)
         {
             float z = (segment + 3) * 100;
             roadSegments[(segment + 4) % roadSegments.Length].position = new Vector3(0f, 0f, z);
@@ -657,10 +654,10 @@ public class GameManager : MonoBehaviour
         {
             // Removing listeners with new delegate instances assumes the room matches handlers by
             // target and method.
-            Multiplayer.Room().LeftRoom -= new RoomEventHandler(OnOpponentReady);
-            Multiplayer.Room().RoomConnected -= new ConnectionHandler(OnConnectionChanged);
-            Multiplayer.Room().PeersConnected -= new MessageHandler(OnMessage);
-            Multiplayer.Room().PeersDisconnected -= new MessageHandler(OnData);
+            Multiplayer.Room().LeftRoom -= new RoomEventHandler(OnLeftRoom);
+            Multiplayer.Room().RoomConnected -= new ConnectionHandler(OnRoomConnected);
+            Multiplayer.Room().PeersConnected -= new MessageHandler(OnPeersConnected);
+            Multiplayer.Room().PeersDisconnected -= new MessageHandler(OnPeersDisconnected);
             Multiplayer.Room().PlayerLeft -= new PlayerLeftHandler(OnOpponentLeft);
         }
     }
@@ -683,7 +680,7 @@ public class GameManager : MonoBehaviour
         }
     }
 
-    private void OnData(string[] args)
+    private void OnPeersDisconnected(string[] args)
     {
     }
 
@@ -693,15 +690,15 @@ public class GameManager : MonoBehaviour
         EndRace();
     }
 
-    private void OnMessage(string[] args)
+    private void OnPeersConnected(string[] args)
     {
     }
 
-    private void OnConnectionChanged(bool connected)
+    private void OnRoomConnected(bool connected)
     {
     }
 
-    private void OnOpponentReady()
+    private void OnLeftRoom()
     {
     }
 
@@ -713,8 +710,8 @@ public class GameManager : MonoBehaviour
     {
         multiplayerUI.SetActive(false);
         // Range(1, 3) returns 1 or 2. The solo car therefore starts in one of the two inner lanes.
-        int num = UnityEngine.Random.Range(1, 3);
-        float x = roadPositions[num];
+        int lane = UnityEngine.Random.Range(1, 3);
+        float x = roadPositions[lane];
         myRoarCar = CarRepository.Instance().GetCar(GameSettings.SelectedVehicle);
         UpgradeManager.Instance().ApplyUpgrades(myRoarCar);
         myRoarCar.transform.position = new Vector3(x, 0f, roadSegments[0].position.z);
@@ -731,10 +728,10 @@ public class GameManager : MonoBehaviour
         multiplayerUI.SetActive(true);
         if (Multiplayer.Room().Players.Count == 2)
         {
-            Multiplayer.Room().LeftRoom += new RoomEventHandler(OnOpponentReady);
-            Multiplayer.Room().RoomConnected += new ConnectionHandler(OnConnectionChanged);
-            Multiplayer.Room().PeersConnected += new MessageHandler(OnMessage);
-            Multiplayer.Room().PeersDisconnected += new MessageHandler(OnData);
+            Multiplayer.Room().LeftRoom += new RoomEventHandler(OnLeftRoom);
+            Multiplayer.Room().RoomConnected += new ConnectionHandler(OnRoomConnected);
+            Multiplayer.Room().PeersConnected += new MessageHandler(OnPeersConnected);
+            Multiplayer.Room().PeersDisconnected += new MessageHandler(OnPeersDisconnected);
             Multiplayer.Room().PlayerLeft += new PlayerLeftHandler(OnOpponentLeft);
             myRoarCar = CarRepository.Instance().GetCar(GameSettings.SelectedVehicle);
             UpgradeManager.Instance().ApplyUpgrades(myRoarCar);
@@ -749,12 +746,12 @@ public class GameManager : MonoBehaviour
             netEntity.isMine = true;
             if (Multiplayer.IsHost())
             {
-                rtmView.SetLane((byte)1);
+                rtmView.SetLane(1);
                 myRoarCar.transform.position = new Vector3(roadPositions[1], 0f, roadSegments[0].position.z);
             }
             else
             {
-                rtmView.SetLane((byte)2);
+                rtmView.SetLane(2);
                 myRoarCar.transform.position = new Vector3(roadPositions[2], 0f, roadSegments[0].position.z);
             }
             Multiplayer.LocalPlayer().Entity = netEntity;
@@ -811,13 +808,13 @@ public class GameManager : MonoBehaviour
             component.Bind(Multiplayer.RemotePlayer());
             if (Multiplayer.Room().Players[0].IsLocal)
             {
-                component.SetLane((byte)2);
+                component.SetLane(2);
                 float x = roadPositions[2];
                 netEntity.transform.position = new Vector3(x, 0f, roadSegments[0].position.z);
             }
             else if (Multiplayer.Room().Players[1].IsLocal)
             {
-                component.SetLane((byte)1);
+                component.SetLane(1);
                 float x2 = roadPositions[1];
                 netEntity.transform.position = new Vector3(x2, 0f, roadSegments[0].position.z);
             }
@@ -974,12 +971,12 @@ public class GameManager : MonoBehaviour
             ComboStartTime = Time.time;
             // Points are 5 per combo step, capped at 10 steps, and doubled while boosting.
             // Example: combo 12 with boost gives 5*10*2 = 100.
-            int num = Combo;
-            if (num > 10)
+            int steps = Combo;
+            if (steps > 10)
             {
-                num = 10;
+                steps = 10;
             }
-            NearMissPoints = 5 * num;
+            NearMissPoints = 5 * steps;
             if (myRoarCar.BoostTime() > 0f)
             {
                 NearMissPoints = NearMissPoints * 2;
@@ -1020,12 +1017,12 @@ public class GameManager : MonoBehaviour
                 // Seconds left in the combo window. Example: a combo started at t=10.0 with
                 // Time.time at 11.5 leaves 10.0 + 2.6 - 11.5 = 1.1 s. This is clamped at 0 once
                 // the window has closed.
-                float num = ComboStartTime + COMBO_DURATION - Time.time;
-                if (num < 0f)
+                float left = ComboStartTime + COMBO_DURATION - Time.time;
+                if (left < 0f)
                 {
-                    num = 0f;
+                    left = 0f;
                 }
-                return num;
+                return left;
             }
             return 0f;
         }

@@ -950,8 +950,6 @@ public class GuiInGame : MonoBehaviour {
 			float finishZ = GameManager.Instance.multiplayerUI.transform.position.z;
 			float start = this.startZ;
 
-			float roadHalfWidth = 6f;
-
 			float halfBarWidth = this.ahf.width / 2f;
 			// totalDistance is zero when the finish sits at startZ, which makes the Y positions
 			// divide by zero.
@@ -968,13 +966,13 @@ public class GuiInGame : MonoBehaviour {
 			float opponentY = opponentDistance / totalDistance * barBigHeight - barBigHeight / 2f;
 
 			Vector3 localPosition = this.ahg.transform.localPosition;
-			// Lateral offset scaled so a rider at x = ±6 (roadHalfWidth) sits on the bar edge; x =
-			// 3 on a 100-wide bar gives 50 * 0.5 = 25.
-			float playerX = halfBarWidth * (GameManager.Instance.myRoarCar.transform.position.x / roadHalfWidth);
+			// Lateral offset scaled so a rider at x = ±6 (RoarCar.ROAD_HALF_WIDTH) sits on the bar
+			// edge; x = 3 on a 100-wide bar gives 50 * 0.5 = 25.
+			float playerX = halfBarWidth * (GameManager.Instance.myRoarCar.transform.position.x / RoarCar.ROAD_HALF_WIDTH);
 			this.ahg.transform.localPosition = new Vector3(playerX, playerY, localPosition.z);
 
 			Vector3 opponentLocalPosition = this.ahh.transform.localPosition;
-			float opponentX = halfBarWidth * (global::Racing.Multiplayer.RemotePlayer().Entity.transform.position.x / roadHalfWidth);
+			float opponentX = halfBarWidth * (global::Racing.Multiplayer.RemotePlayer().Entity.transform.position.x / RoarCar.ROAD_HALF_WIDTH);
 			this.ahh.transform.localPosition = new Vector3(opponentX, opponentY, opponentLocalPosition.z);
 		}
 	}
@@ -1065,27 +1063,27 @@ public class GuiInGame : MonoBehaviour {
 	/// <summary>
 	/// A new bonus stops the running animation so only one floating label moves at a time.
 	/// </summary>
-	private void OnScoreAdded(bool pressed) {
+	private void OnScoreAdded(bool isLeft) {
 		this.agt.text = GameManager.Instance.Score.ToString();
 
 		if (null != this.scoreCoroutine) {
 			StopCoroutine(this.scoreCoroutine);
 		}
 
-		this.scoreCoroutine = StartCoroutine(AnimateScoreBonus (pressed));
+		this.scoreCoroutine = StartCoroutine(AnimateScoreBonus (isLeft));
 	}
 
-	private IEnumerator AnimateScoreBonus(bool pressed) {
-		float y = 0f;
+	private IEnumerator AnimateScoreBonus(bool isLeft) {
+		float x = 0f;
 
 		// The flag only picks the side: true places the label at x = -260, false at +260.
-		if (pressed) {
-			y = -260f;
+		if (isLeft) {
+			x = -260f;
 		} else {
-			y = 260f;
+			x = 260f;
 		}
 		
-		this.agu.gameObject.transform.localPosition = new Vector3 (y, 0.0f, 0.0f);
+		this.agu.gameObject.transform.localPosition = new Vector3 (x, 0.0f, 0.0f);
 
 		if (GameManager.Instance.myRoarCar.BoostTime() > 0f) {
 			this.agu.color = Color.green;
@@ -1100,7 +1098,7 @@ public class GuiInGame : MonoBehaviour {
 		// Fades over 100 frames while rising one unit per frame, so the length depends on frame
 		// rate: 100 frames at 60 fps is about 1.7 s.
 		for (int i = 0; i < 100; i++) {
-			this.agu.gameObject.transform.localPosition = new Vector3 (y, i, 0.0f);
+			this.agu.gameObject.transform.localPosition = new Vector3 (x, i, 0.0f);
 			this.agu.alpha = (100 - i) / 100f;
 
 			yield return null;

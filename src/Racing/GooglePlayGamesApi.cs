@@ -180,24 +180,24 @@ public class GooglePlayGamesApi : NetworkPlatform, GooglePlayGames.BasicApi.Mult
 		if(success)
 		{
 			List<GooglePlayGames.BasicApi.Multiplayer.Participant> _result = GooglePlayGames.PlayGamesPlatform.Instance.RealTime.GetConnectedParticipants();
-			foreach(GooglePlayGames.BasicApi.Multiplayer.Participant _tmp in _result)
+			foreach(GooglePlayGames.BasicApi.Multiplayer.Participant _participant in _result)
 			{
-				NetPlayer c = new NetPlayer(_tmp.ParticipantId);
-				c.DisplayName = _tmp.DisplayName;
+				NetPlayer _player = new NetPlayer(_participant.ParticipantId);
+				_player.DisplayName = _participant.DisplayName;
 
 				// Only the participant whose id matches GetSelf becomes LocalPlayer; if none
 				// matches, LocalPlayer stays null.
-				if(GooglePlayGames.PlayGamesPlatform.Instance.RealTime.GetSelf().ParticipantId == _tmp.ParticipantId)
+				if(GooglePlayGames.PlayGamesPlatform.Instance.RealTime.GetSelf().ParticipantId == _participant.ParticipantId)
 				{
-					c.IsLocal = true;
-					this.LocalPlayer = c;
+					_player.IsLocal = true;
+					this.LocalPlayer = _player;
 				}
 				else
 				{
-					c.IsLocal = false;
+					_player.IsLocal = false;
 				}
 
-				this.AddPlayer(c);
+				this.AddPlayer(_player);
 			}
 		}
 
@@ -215,7 +215,7 @@ public class GooglePlayGamesApi : NetworkPlatform, GooglePlayGames.BasicApi.Mult
 	}
 	public void OnPeersConnected(string[] who)
 	{
-		foreach(string _tmp in who)
+		foreach(string _id in who)
 		{
 		}
 
@@ -225,13 +225,13 @@ public class GooglePlayGamesApi : NetworkPlatform, GooglePlayGames.BasicApi.Mult
 	{
 		// Unknown ids are skipped, so a peer reported both here and through OnParticipantLeft
 		// raises PlayerLeft only once.
-		foreach(string _tmp in who)
+		foreach(string _id in who)
 		{
-			NetPlayer c = this.GetPlayer(_tmp);
-			if(null != c)
+			NetPlayer _player = this.GetPlayer(_id);
+			if(null != _player)
 			{
-				this.RemovePlayer(_tmp);
-				this.RaisePlayerLeft(c);
+				this.RemovePlayer(_id);
+				this.RaisePlayerLeft(_player);
 			}
 		}
 
@@ -239,11 +239,11 @@ public class GooglePlayGamesApi : NetworkPlatform, GooglePlayGames.BasicApi.Mult
 	}
 	public void OnParticipantLeft(GooglePlayGames.BasicApi.Multiplayer.Participant p)
 	{
-		NetPlayer c = this.GetPlayer(p.ParticipantId);
-		if(null != c)
+		NetPlayer _player = this.GetPlayer(p.ParticipantId);
+		if(null != _player)
 		{
 			this.RemovePlayer(p.ParticipantId);
-			this.RaisePlayerLeft(c);
+			this.RaisePlayerLeft(_player);
 		}
 	}
 	public void OnRealTimeMessageReceived (bool isReliable, string senderId, byte[] data)

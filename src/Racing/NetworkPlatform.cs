@@ -303,10 +303,10 @@ public abstract class NetworkPlatform
 
 	protected void RemovePlayer(string id)
 	{
-		NetPlayer a = this.GetPlayer(id);
-		if(null != a)
+		NetPlayer player = this.GetPlayer(id);
+		if(null != player)
 		{
-			this.players.Remove(a);
+			this.players.Remove(player);
 			this.playersById.Remove(id);
 
 			// Removes only the first view owned by the player and breaks at once; this break also
@@ -314,7 +314,7 @@ public abstract class NetworkPlatform
 			// throw.
 			foreach(KeyValuePair<NetEntity, RtmView> _kp in this.viewsByEntity)
 			{
-				if(_kp.Value.Owner() == a)
+				if(_kp.Value.Owner() == player)
 				{
 					this.viewsById.Remove(_kp.Value.ViewId());
 					this.viewsByEntity.Remove(_kp.Key);
@@ -327,9 +327,9 @@ public abstract class NetworkPlatform
 	public List<string> GetSortedPlayerIds()
 	{
 		List<string> _players = new List<string>();
-		foreach(NetPlayer tmp in this.Players)
+		foreach(NetPlayer player in this.Players)
 		{
-			_players.Add(tmp.Id);
+			_players.Add(player.Id);
 		}
 		// Ordinal sort, the same on every device whatever its locale; every peer sorts the same ids,
 		// so all sides agree on the host without exchanging messages.
@@ -366,9 +366,9 @@ public abstract class NetworkPlatform
 		else
 		{
 			// Messages for unregistered view ids are silently dropped.
-			RtmView a = this.GetView(viewId);
-			if(null != a)
-				a.Receive(reliable, senderId, data);
+			RtmView view = this.GetView(viewId);
+			if(null != view)
+				view.Receive(reliable, senderId, data);
 		}
 	}
 
