@@ -72,8 +72,8 @@ public class GarageManager : MonoBehaviour
         // If no entry matches, carIndex keeps its default of 0.
         for (int i = 0; i < CarRepository.Instance().ace.Count; i++)
         {
-            CarEntry b = CarRepository.Instance().ace[i];
-            if (b.귤 == GameSettings.SelectedVehicle)
+            CarEntry entry = CarRepository.Instance().ace[i];
+            if (entry.귤 == GameSettings.SelectedVehicle)
             {
                 carIndex = i;
                 break;

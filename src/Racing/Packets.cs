@@ -117,10 +117,9 @@ public struct BlackMarblePacket : IPacket
 	public const byte Count = 40;
 
 	/// <summary>
-	/// The marshalled length is fixed at 40 and must match Count; use Create so the array is never
-	/// null or of the wrong size.
+	/// The marshalled length is Count; use Create so the array is never null or of the wrong size.
 	/// </summary>
-	[MarshalAs(UnmanagedType.ByValArray, SizeConst=40)]
+	[MarshalAs(UnmanagedType.ByValArray, SizeConst=Count)]
 	public TrafficCarData[] Marbles;
 
 	public static BlackMarblePacket Create()
